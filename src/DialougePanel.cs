@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DialougePanel : MonoBehaviour
+{
+    public Transform[] spriteOrderPositions;
+}

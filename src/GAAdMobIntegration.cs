@@ -1,0 +1,9 @@
+/// <summary>
+/// Empty class with no members; it holds no state and does nothing.
+/// </summary>
+public class GAAdMobIntegration
+{
+ 
+
+   
+}

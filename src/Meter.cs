@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+public class Meter : Engine
+{
+    [Header("Meter Properties")]
+    [SerializeField] private GameObject bigGreenLight;
+    [SerializeField] private GameObject bigRedLight;
+    [SerializeField] private SpriteRenderer lightsSprite;
+    [SerializeField] private Sprite greenLights;
+    [SerializeField] private Sprite redLights;
+
+    public override void GetRepaired()
+    {
+        base.GetRepaired();        
+        totalBrokenEngines--;
+        needRepair = false;
+        lightsSprite.sprite = greenLights;
+        bigRedLight.SetActive(false);
+        bigGreenLight.SetActive(true);        
+    }
+    /// <summary>
+    /// Once the cap is reached the meter stays unbroken, though base.GetBroken has already
+    /// registered it.
+    /// </summary>
+    public override void GetBroken()
+    {
+        base.GetBroken();                
+        if (totalBrokenEngines >= maxTotalBrokenEngines) return;
+        totalBrokenEngines++;
+        needRepair = true;
+        lightsSprite.sprite = redLights;
+        bigRedLight.SetActive(true);
+        bigGreenLight.SetActive(false);        
+    }
+}
