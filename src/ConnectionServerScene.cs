@@ -3,7 +3,6 @@
  * spinner meanwhile. On success it moves on to Menu with a fade; on failure it shows an error page
  * with a message picked by the error kind.
  */
-using Game;
 using UnityEngine;
 using UnityEngine.UI;
 

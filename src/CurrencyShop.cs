@@ -1,6 +1,5 @@
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
-using DefaultNamespace;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,6 @@
  * instance to wake.
  */
 using GameAnalyticsSDK;
-using Network;
 using PlayFab.ClientModels;
 using System;
 using UnityEngine;
@@ -124,15 +123,15 @@ public class EventCollector : MonoBehaviour
     #region Currency
     public void AddCurrency(CurrencyDB.CurrencyType type, ResourceItem cuz, int value, string cuzItemID = "none")
     {
-        // Only Even and Gold are tracked, and other currency types send nothing. Gains are a
+        // Only Coin and Gem are tracked, and other currency types send nothing. Gains are a
         // Source flow; spending in UseCurrency is a Sink.
-        if (type == CurrencyDB.CurrencyType.Even || type == CurrencyDB.CurrencyType.Gold)
+        if (type == CurrencyDB.CurrencyType.Coin || type == CurrencyDB.CurrencyType.Gem)
             GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, type.ToString(), value, cuz.ToString(), cuzItemID);
     }
 
     public void UseCurrency(CurrencyDB.CurrencyType type, ResourceItem cuz, int value, string cuzItemID = "none")
     {
-        if (type != CurrencyDB.CurrencyType.Even && type != CurrencyDB.CurrencyType.Gold)
+        if (type != CurrencyDB.CurrencyType.Coin && type != CurrencyDB.CurrencyType.Gem)
             return;
 
         GameAnalytics.NewResourceEvent(GAResourceFlowType.Sink, type.ToString(), value, cuz.ToString(), cuzItemID);

@@ -14,7 +14,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using DG.Tweening;
 using Conversation;
 using GameEvents;
 

@@ -6,7 +6,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using AlmostEngine.Screenshot;
 
 using TMPro;
 using ArabicSupport;

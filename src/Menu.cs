@@ -245,7 +245,7 @@ public class Menu : SceneController
     public void OnTaxi3Click()
     {
         // Any store other than Cafebazaar gets the Myket link.
-        if (InAppPurchases.Instance.Store == InAppPurchases.InAppPurchasesStore.Cafebazaar)
+        if (InAppPurchases.Instance.Store == InAppPurchases.Stores.CafeBazaar)
         {
             Application.OpenURL(_taxi3_link_cafe);
         }
@@ -257,7 +257,7 @@ public class Menu : SceneController
 
     public void OnManDozdNistamClick()
     {
-        if (InAppPurchases.Instance.Store == InAppPurchases.InAppPurchasesStore.Cafebazaar)
+        if (InAppPurchases.Instance.Store == InAppPurchases.Stores.CafeBazaar)
         {
             Application.OpenURL(_manDozdNistam_link_cafe);
         }

@@ -3,7 +3,6 @@
  * claim and the claim count live in PlayerPrefs. A click stores today's day of year, counts the
  * claim, shows a message and adds EYDI coins in the message's callback.
  */
-using AlmostEngine.Screenshot;
 using System;
 using UnityEngine;
 using UnityEngine.Events;

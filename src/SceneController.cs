@@ -2,7 +2,6 @@
  * Base for every scene's controller. On Start it either sends the game through the Core scene
  * first or registers this scene with Scenes and lifts the fade.
  */
-using Game;
 using UnityEngine;
 
 public class SceneController : MonoBehaviour

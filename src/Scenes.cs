@@ -5,7 +5,6 @@
  * back in and only then raises OnLoadSceneEvent. A scene started without Core stores itself as the
  * catch scene, so LoadStartScene can reopen it later.
  */
-using Game;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;

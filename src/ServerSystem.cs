@@ -6,14 +6,12 @@
  * and primes the server clock. CheckForUpdate, called separately, prompts the player from
  * remote-config versions.
  */
-using Game;
 using PlayFab;
 using PlayFab.ClientModels;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Networking;
 
 public class ServerSystem : MonoBehaviour
 {

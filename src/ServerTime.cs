@@ -4,7 +4,6 @@
  * service and falls back to a PlayFab cloud script; while not Online it just uses the device
  * clock.
  */
-using Game;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Json;

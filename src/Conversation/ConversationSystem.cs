@@ -284,8 +284,8 @@ namespace Conversation
 
             // Any language other than Persian uses the English sizes; the iPad sizes are English
             // only.
-            int lineSize = LanguageHandler.Instance.CurrentLanguage == language.Persian ? PersianTextLineSize : EnglishTextLineSize;
-            int noAvatarLineSize = LanguageHandler.Instance.CurrentLanguage == language.Persian ? PersianTextLineSizeWithoutAvatar : EnglishTextLineSizeWithoutAvatar;
+            int lineSize = LanguageHandler.Instance.CurrentLanguage == LanguageHandler.Language.Persian ? PersianTextLineSize : EnglishTextLineSize;
+            int noAvatarLineSize = LanguageHandler.Instance.CurrentLanguage == LanguageHandler.Language.Persian ? PersianTextLineSizeWithoutAvatar : EnglishTextLineSizeWithoutAvatar;
             int lineSize_iPad = EnglishTextLineSize_iPad;
             int noAvatarLineSize_iPad = EnglishTextLineSizeWithoutAvatar_iPad;
 

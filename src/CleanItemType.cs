@@ -1,0 +1,4 @@
+/// <summary>
+/// Cleaning tools; a dirt spot needs one of them.
+/// </summary>
+public enum CleanItemType { mop, glassClean }

@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>A1: a scene started without Core goes through Core and comes back.</summary>
+public class StartTests : TestWorld
+{
+    static BlackPage BlackPageObject()
+    {
+        var page = new GameObject("BlackPage").AddComponent<BlackPage>();
+        page.BlackObject = new GameObject("Black");
+        page.BlackObject.transform.SetParent(page.transform);
+        page.MyAnimator = page.BlackObject.AddComponent<Animator>();
+        page.MyAnimator.runtimeAnimatorController = new AnimatorController()
+            .On("Show", "OnShowAnimationEnd", 0.5f, true).On("Show", "OnHideAnimationEnd", 0.5f, false);
+        page.BlackObject.AddComponent<BlackPageAnimatorHandler>().BlackParent = page;
+        return page;
+    }
+
+    [Fact]
+    public void SceneWithoutCoreGoesThroughCoreAndComesBack()
+    {
+        Host.RegisterScene("Core", () => { var core = new GameObject("Core").AddComponent<Core>(); core.MyScene = SceneEnum.Core; core.BlackPageRefrence = BlackPageObject(); core.BlackPageRefrence.transform.SetParent(core.transform); });
+        Host.RegisterScene("Market", () => new GameObject("Controller").AddComponent<SceneController>().MyScene = SceneEnum.Market);
+        SceneEnum loaded = SceneEnum.Core;
+        Scenes.OnLoadSceneEvent += s => loaded = s;
+
+        SceneManager.LoadScene("Market");
+        Assert.True(Host.RunUntil(() => loaded == SceneEnum.Market, 10));
+
+        Assert.Equal("Market", SceneManager.GetActiveScene().name);
+        Assert.True(Core.Instance);
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Equal(0, QualitySettings.vSyncCount);
+        Assert.False(Core.Instance.BlackPageRefrence.BlackObject.activeSelf);
+    }
+}
