@@ -52,7 +52,6 @@ public class  C00 : MonoBehaviour
                     EventManager.Instance.AddEvent(EndEvent);
                 
                 BlackPage.SetActive(false);
-                Story_GamePlay.Instance.FreezeCharacter();
                 Cam.SetActive(true);
                 Invoke("endCutscene",20);
             });

@@ -77,6 +77,7 @@ public class CurrencyShop : MonoBehaviour
     {
         MyGameObject.SetActive(false);
         SpecialOfferAlertObj.SetActive(false);
+        CheckWellcomeOfferAvailble();
     }
 
     void RefreshButtons(Tab t)
@@ -130,6 +131,7 @@ public class CurrencyShop : MonoBehaviour
                     SpecialOfferTab.SetActive(true);
                     ChestTab.SetActive(false);
                     FreeTab.SetActive(false);
+                    CheckWellcomeOfferAvailble();
                     break;
                 case Tab.Chest:
                     CoinTab.SetActive(false);

@@ -227,6 +227,18 @@ public class CurrencyShop_FreeTab : MonoBehaviour
 
     public void OnShareClick()
     {
+        checkFocus(0);
+        bool myket = InAppPurchases.Instance.Store == InAppPurchases.Stores.Myket;
+        string path = System.IO.Path.Combine(Application.persistentDataPath, "share.png");
+        System.IO.File.WriteAllBytes(path, (myket ? ImageForShareMyket : ImageForShare).EncodeToPNG());
+        AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", "android.intent.action.SEND");
+        intent.Call<AndroidJavaObject>("setType", "image/png");
+        intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.SUBJECT", ShareSubject);
+        intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.TEXT", myket ? ShareDescMyket : ShareDesc);
+        AndroidJavaObject uri = new AndroidJavaClass("android.net.Uri").CallStatic<AndroidJavaObject>("parse", "file://" + path);
+        intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.STREAM", uri);
+        AndroidJavaObject chooser = new AndroidJavaClass("android.content.Intent").CallStatic<AndroidJavaObject>("createChooser", intent, ShareSubject);
+        new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call("startActivity", chooser);
     }
 
     bool checkingFocus = false;

@@ -205,6 +205,7 @@ public class Menu : SceneController
         SytaVel.FetchGifts.OnCollected -= FetchGifts_OnCollected;
 
         _refrence = null;
+        PromoteSystem.Instance.OnRewardCoin -= Instance_OnRewardCoin;
     }
 
     public void OnStoreClick()

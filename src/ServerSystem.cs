@@ -3,8 +3,7 @@
  * check, GameAnalytics start-up, a PlayFab title ID taken from PlayerPrefs or remote config, then
  * a device-based PlayFab login. A successful login sets Online, requests the discount and runs the
  * pending success callback. Awake's own callback then raises OnConnectEvent, loads the gift flags
- * and primes the server clock. CheckForUpdate, called separately, prompts the player from
- * remote-config versions.
+ * and primes the server clock, then CheckForUpdate prompts the player from remote-config versions.
  */
 using PlayFab;
 using PlayFab.ClientModels;
@@ -84,6 +83,8 @@ public class ServerSystem : MonoBehaviour
         CheckForGifts_Playfab();
 
         ConnectToTimeService();
+
+        CheckForUpdate();
     }
 
     private void Connect_OnError(Error obj)

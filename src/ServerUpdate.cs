@@ -33,7 +33,7 @@ public class ServerUpdate
                 result(true, true);
         }
         else
-        if (!string.IsNullOrEmpty(ttt) && NewIsHigher(Application.version, AvailabelV))
+        if (!string.IsNullOrEmpty(AvailabelV) && NewIsHigher(Application.version, AvailabelV))
         {
             if (result != null)
                 result(true, false);

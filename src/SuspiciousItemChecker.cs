@@ -163,10 +163,10 @@ public class SuspiciousItemChecker : MonoBehaviour, IInteractable, IInteractCanc
         if (randomNum < dialogueChance)
         {
             int myNum = Random.Range(0, dialogueClips.Length);
-            // Rerolls to avoid repeating the last clip; with one distinct clip this loops forever.
+            // Rerolls to avoid repeating the last clip; a single clip repeats.
             if (lastClip != null)
             { 
-                while(dialogueClips[myNum] == lastClip)            
+                while(dialogueClips.Length > 1 && dialogueClips[myNum] == lastClip)            
                     myNum = Random.Range(0, dialogueClips.Length);
             }
             audioSource.PlayOneShot(dialogueClips[myNum]);

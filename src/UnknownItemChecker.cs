@@ -164,9 +164,8 @@ public class UnknownItemChecker : MonoBehaviour, IInteractable, IInteractCancabl
             int myNum = Random.Range(0, myDialogues.Length);
             if (lastClip != null)
             { 
-                // Same reroll as the suspicious checker; it never ends with a single distinct
-                // clip.
-                while(myDialogues[myNum] == lastClip)            
+                // Same reroll as the suspicious checker; a single clip repeats.
+                while(myDialogues.Length > 1 && myDialogues[myNum] == lastClip)            
                     myNum = Random.Range(0, myDialogues.Length);
             }
             audioSource.PlayOneShot(myDialogues[myNum]);

@@ -114,6 +114,7 @@ namespace Conversation
 
 
             _conversationCounter = 0;
+            IsPlaying = true;
             _currentData = data;
             _onEndConversation = onEndConversation;
 
@@ -234,14 +235,18 @@ namespace Conversation
 
             BaseGameObject.SetActive(false);
 
-            // The callback runs before _currentData is cleared and before UnFreeze, so a callback
-            // that starts another conversation is frozen and then unfrozen here.
+            // The callback runs before UnFreeze, so a callback that starts another conversation
+            // is frozen and then unfrozen here, and that conversation's data is kept.
+            IsPlaying = false;
             if (_onEndConversation != null) _onEndConversation(true);
             Debug.Log("End");
             if (OnEndConversationEvent != null) OnEndConversationEvent();
 
-            _currentData = null;
-            _onEndConversation = null;
+            if (!IsPlaying)
+            {
+                _currentData = null;
+                _onEndConversation = null;
+            }
             if (Story_GamePlay.Instance)
                 Story_GamePlay.Instance.UnFreeze();
         }

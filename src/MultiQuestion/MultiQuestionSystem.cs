@@ -157,10 +157,9 @@ namespace MultiQuestion
             if (!_anyQuestionAvailble())
             {
                 DeactiveSystem();
+                return;
             }
 
-            // If the menu already closed above, DeactiveSystem runs again here only for the close
-            // button, calling the end callback and event a second time.
             if (index >= _data.Questions.Count)
             {
                 DeactiveSystem();

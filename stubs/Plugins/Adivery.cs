@@ -21,6 +21,13 @@ namespace AdiveryUnity
         static readonly List<AdiveryListener> listeners = new List<AdiveryListener>();
         static readonly Dictionary<string, bool> loaded = new Dictionary<string, bool>();
 
+        /// <summary>Host/test: forgets listeners and loaded ads, back to the default outcome and native ad.</summary>
+        public static void Reset()
+        {
+            listeners.Clear(); loaded.Clear();
+            Outcome = AdOutcome.Rewarded; NativeHeadline = "تبلیغ"; NativeIcon = null;
+        }
+
         public static void Configure(string appId) { Debug.Log("Adivery: configure " + appId); }
 
         public static void AddListener(AdiveryListener listener) { listeners.Add(listener); }
