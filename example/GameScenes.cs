@@ -65,6 +65,7 @@ public static class GameScenes
             var n = coins.AddNumbers[i] = Rect("AddNumber", coins.gameObject).gameObject.AddComponent<CoinSystem_AddNumber>();
             n.MyGameObject = n.gameObject; n.MyRect = (RectTransform)n.transform;
             n.MyText = n.gameObject.AddComponent<Text>();
+            n.gameObject.AddComponent<Animator>().runtimeAnimatorController = new AnimatorController().On("Entry", "OnEnd", 1f);
             n.MyGameObject.SetActive(false);
         }
         Fill(coins, coins.gameObject);
@@ -134,11 +135,12 @@ public static class GameScenes
     static BlackPage BlackPage(GameObject parent)
     {
         var page = Add<BlackPage>("BlackPage", parent);
-        page.BlackObject = Rect("Black", page.gameObject).gameObject;
-        page.MyAnimator = page.BlackObject.AddComponent<Animator>();
+        var fader = Rect("Fader", page.gameObject).gameObject;
+        page.BlackObject = Rect("Black", fader).gameObject;
+        page.MyAnimator = fader.AddComponent<Animator>();
         page.MyAnimator.runtimeAnimatorController = new AnimatorController()
             .On("Show", "OnShowAnimationEnd", 0.5f, true).On("Show", "OnHideAnimationEnd", 0.5f, false);
-        page.BlackObject.AddComponent<BlackPageAnimatorHandler>().BlackParent = page;
+        fader.AddComponent<BlackPageAnimatorHandler>().BlackParent = page;
         return page;
     }
 

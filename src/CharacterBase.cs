@@ -38,6 +38,7 @@ public class CharacterBase : MonoBehaviour
         CurrentAvatar = index;
         for (int i = 0; i < Avatars.Length; i++)
         {
+            Avatars[i].Obj.SetActive(i == index);
         }
     }
 

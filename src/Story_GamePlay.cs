@@ -197,7 +197,7 @@ public class Story_GamePlay : SceneController
 
     public void PlayConversation(Conversation.ConversationData data)
     {
-        
+        Conversation.ConversationSystem.Instance.PlayConversation(data);
     }
 
     bool inSelectCurrentZoneFreezed;

@@ -35,8 +35,8 @@ namespace UnityEngine
             foreach (var e in c.events)
                 if (e.key == key && (e.value == null || Equals(e.value, value)) && speed > 0)
                 {
-                    var fn = e.function;
-                    Host.Schedule(e.delay / speed, () => { if (onNow) go.SendMessage(fn); });
+                    var fn = e.function; int run = runs;
+                    Host.Schedule(e.delay / speed, () => { if (onNow && run == runs) go.SendMessage(fn); });
                 }
         }
         T Get<T>(string name) => parameters.TryGetValue(name, out var v) && v is T t ? t : default;
@@ -45,10 +45,12 @@ namespace UnityEngine
         public bool GetBool(string name) => Get<bool>(name);
         public void SetFloat(string name, float value) => Set(name, value, false);
         public float GetFloat(string name) => Get<float>(name);
-        public void SetInteger(string name, int value) => Set(name, value, false);
-        public int GetInteger(string name) => Get<int>(name);
         public void SetTrigger(string name) => Set(name, true, true);
-        public void ResetTrigger(string name) => parameters.Remove(name);
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Fire(stateName, null);
+        // Switching the object on starts the controller's default state, keyed "Entry".
+        void OnEnable() => Fire("Entry", null);
+        // Switching the object off stops the playing clip, so its pending events never come.
+        int runs;
+        void OnDisable() => runs++;
     }
 }

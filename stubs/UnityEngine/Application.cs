@@ -38,7 +38,6 @@ namespace UnityEngine
         public static bool isDebugBuild => false;
         public static void Log(object message) => Host.Write(message?.ToString() ?? "Null");
         public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message) => Host.Write("Warning: " + message);
         public static void LogError(object message) => Host.Write("Error: " + message);
         public static void LogException(Exception exception) => Host.Write("Exception: " + exception);
         public static void ClearDeveloperConsole() { }

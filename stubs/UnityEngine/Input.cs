@@ -23,9 +23,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => frameHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => frameHeld.Contains(key) && !prev.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !frameHeld.Contains(key) && prev.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static void SetKey(KeyCode key, bool isHeld) { if (isHeld) held.Add(key); else held.Remove(key); }
         public static void SetMouse(Vector3 pos, bool button0Held) { mousePosition = pos; SetKey(KeyCode.Mouse0, button0Held); }

@@ -1,33 +1,15 @@
-// Stand-in for Unity's JsonUtility: public fields and [SerializeField] private fields, nested [Serializable]
+// Stand-in for Unity's JsonUtility (FromJsonOverwrite, what Resources.Load uses): public fields and [SerializeField] private fields, nested [Serializable]
 // classes/structs, arrays and List<T>, enums as ints; engine object references are left out.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static string ToJson(object obj)
-        {
-            if (obj == null) return "";
-            var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-                WriteObject(w, obj);
-            return Encoding.UTF8.GetString(ms.ToArray());
-        }
-
-        public static T FromJson<T>(string json)
-        {
-            object o = Activator.CreateInstance(typeof(T), true);
-            FromJsonOverwrite(json, o);
-            return (T)o;
-        }
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             using var doc = JsonDocument.Parse(json);
@@ -53,33 +35,6 @@ namespace UnityEngine
             var e = Element(t);
             if (e != null) return Element(e) == null && Serializable(e);
             return !typeof(Object).IsAssignableFrom(t) && t.Namespace?.StartsWith("System") != true && t.IsDefined(typeof(SerializableAttribute), false);
-        }
-
-        static void WriteObject(Utf8JsonWriter w, object o)
-        {
-            w.WriteStartObject();
-            foreach (var f in Fields(o.GetType()))
-            {
-                w.WritePropertyName(f.Name);
-                WriteValue(w, f.FieldType, f.GetValue(o));
-            }
-            w.WriteEndObject();
-        }
-
-        static void WriteValue(Utf8JsonWriter w, Type t, object v)
-        {
-            if (t == typeof(string)) w.WriteStringValue((string)v ?? "");
-            else if (t == typeof(bool)) w.WriteBooleanValue((bool)v);
-            else if (t == typeof(float)) w.WriteNumberValue((float)v);
-            else if (t == typeof(double)) w.WriteNumberValue((double)v);
-            else if (t.IsEnum || t.IsPrimitive) w.WriteNumberValue(Convert.ToDecimal(v));
-            else if (Element(t) is Type e)
-            {
-                w.WriteStartArray();
-                if (v != null) foreach (var item in (IList)v) WriteValue(w, e, item);
-                w.WriteEndArray();
-            }
-            else WriteObject(w, v ?? Activator.CreateInstance(t, true));
         }
 
         static void ReadInto(JsonElement e, object o)

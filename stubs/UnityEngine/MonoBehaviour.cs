@@ -26,7 +26,6 @@ namespace UnityEngine
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Host.coroutines) if (c.owner == this && c.routine == routine) c.done = true; }
-        public void StopAllCoroutines() { foreach (var c in Host.coroutines) if (c.owner == this) c.done = true; }
     }
 
     public class YieldInstruction { }

@@ -47,6 +47,7 @@ public class EconomyTests : TestWorld, IDisposable
     {
         var n = Add<CoinSystem_AddNumber>("Popup", p);
         n.MyGameObject = n.gameObject; n.MyRect = Rect(n.transform); n.MyText = Txt(n.transform);
+        n.gameObject.AddComponent<Animator>().runtimeAnimatorController = new AnimatorController().On("Entry", "OnEnd", 1f);
         n.gameObject.SetActive(false);
         return n;
     }
@@ -160,7 +161,7 @@ public class EconomyTests : TestWorld, IDisposable
         Assert.InRange(int.Parse(Coins.GemText.text), 101, 149);
         Assert.Equal("+150", Coins.AN_AG.MyText.text);
         Assert.Equal(Color.green, Coins.AN_AG.MyText.color);
-        Coins.AN_AG.OnEnd();
+        Host.Run(0.6f); // the popup's animation ends it
         Assert.Null(Coins.AN_AG);
         bool? spent = null;
         Coins.AddCoin(9999500);
