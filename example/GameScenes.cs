@@ -16,21 +16,21 @@ public static class GameScenes
 
     public static void Register()
     {
-        Host.RegisterScene("Splash", Splash);
+        Host.RegisterScene("Splash", () => Splash());
         Host.RegisterScene("Core", Core);
         Host.RegisterScene("Menu", Menu);
     }
 
     /// <summary>The first scene: its animation plays the sound, then ends by opening Core.</summary>
-    public static void Splash()
+    public static SplashScene Splash()
     {
         var g = new GameObject("Splash");
         var splash = g.AddComponent<SplashScene>();
         splash.MyAudioSource = Sound(g, "splash", 1.5f);
         splash.NextScene = "Core";
         var anim = g.AddComponent<Animator>();
-        anim.runtimeAnimatorController = new AnimatorController().On("Splash", "PlayAudio", 0.2f).On("Splash", "OnEnd", 2f);
-        anim.Play("Splash");
+        anim.runtimeAnimatorController = new AnimatorController().On("Entry", "PlayAudio", 0.2f).On("Entry", "OnEnd", 2f);
+        return splash;
     }
 
     /// <summary>Core and the systems kept under it for the whole game, and the promotion system.

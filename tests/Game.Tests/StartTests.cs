@@ -1,8 +1,10 @@
+using System.Collections.Generic;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>A1: a scene started without Core goes through Core and comes back.</summary>
+/// <summary>A1: the splash opens the game; a scene started without Core goes through Core and comes back.</summary>
 public class StartTests : TestWorld
 {
     static BlackPage BlackPageObject()
@@ -33,5 +35,21 @@ public class StartTests : TestWorld
         Assert.Equal(30, Application.targetFrameRate);
         Assert.Equal(0, QualitySettings.vSyncCount);
         Assert.False(Core.Instance.BlackPageRefrence.BlackObject.activeSelf);
+    }
+
+    [Fact]
+    public void SplashPlaysItsSoundThenTheGameReachesTheMenu()
+    {
+        PlayFabServer.Reset();
+        PlayFabServer.Titles[GameScenes.TitleId] = new Dictionary<string, string> { ["DiscountPrice"] = "1" };
+        Scenes.SetCatchScene(SceneEnum.Menu);
+        GameScenes.Register();
+        SplashScene splash = null;
+        Host.RegisterScene("Splash", () => splash = GameScenes.Splash());
+        SceneManager.LoadScene("Splash");
+        Assert.True(Host.RunUntil(() => splash && splash.MyAudioSource.isPlaying, 1));
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Menu" && MainMusic.Instance.IsPlaying
+            && !Core.Instance.BlackPageRefrence.BlackObject.activeSelf, 10));
+        Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
     }
 }
