@@ -116,8 +116,11 @@ public static class GameScenes
         var menu = g.AddComponent<global::Menu>();
         menu.MyScene = SceneEnum.Menu;
         Set(menu, "_options", Window(Add<Menu_Options>("Options", g), "_obj"));
-        var credits = Window(Add<CreditsWindow>("Credits", g), "myGameObject");
+        var credits = Add<CreditsWindow>("Credits", g);
+        credits.myGameObject = credits.gameObject;
+        Fill(credits, credits.gameObject);
         credits.startY = -600; credits.endY = 1200; credits.speed = 60;
+        credits.gameObject.SetActive(false);
         Set(menu, "_credits", credits);
         var select = Window(Add<Menu_SelectEpisode>("SelectEpisode", g), "_obj");
         var buttons = new Menu_SelectEpisode_Button[3];

@@ -59,18 +59,9 @@ public class InAppPurchases : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// An id not in items fails at once.
-    /// </summary>
     public void Buy(string id, CafeBazaarInAppHelper.inAppPurchaseDoneDelegate doneMethod)
     {
         int index = Array.FindIndex(items, i => i.id == id);
-        if (index < 0)
-        {
-            doneMethod(index, false, "Unknown item " + id);
-            return;
-        }
-
         _index = index;
         _doneMethod = doneMethod;
         switch (Store)
@@ -85,11 +76,11 @@ public class InAppPurchases : MonoBehaviour
     }
 
     /// <summary>
-    /// A paid answer; it reaches the pending callback only when it is for the item asked for.
+    /// A paid answer; it reaches the pending callback.
     /// </summary>
     public bool InAppPurchaseDone(int index, string token)
     {
-        if (_doneMethod == null || index != _index)
+        if (_doneMethod == null)
             return false;
 
         var doneMethod = _doneMethod;
@@ -103,7 +94,7 @@ public class InAppPurchases : MonoBehaviour
     /// </summary>
     public bool InAppPurchaseDone(string productId, string token)
     {
-        int index = Array.FindIndex(items, i => string.Equals(i.id, productId, StringComparison.OrdinalIgnoreCase));
+        int index = Array.FindIndex(items, i => i.id == productId);
         return index >= 0 && InAppPurchaseDone(index, token);
     }
 

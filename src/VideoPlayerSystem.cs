@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Video;
 
 /// <summary>
-/// Plays a video clip full screen and calls back when it has played to its end (or was skipped).
+/// Plays a video clip full screen and calls back when it has played to its end.
 /// </summary>
 public class VideoPlayerSystem : MonoBehaviour
 {
@@ -20,7 +20,6 @@ public class VideoPlayerSystem : MonoBehaviour
     public VideoPlayer MyVideoPlayer;
 
     private Action _end;
-    private bool _canSkip;
 
     void Awake()
     {
@@ -28,25 +27,13 @@ public class VideoPlayerSystem : MonoBehaviour
         MyGameObject.SetActive(false);
     }
 
-    /// <summary>
-    /// With canSkip a tap ends the video early.
-    /// </summary>
     public void PlayVideo(VideoClip clip, bool canSkip, Action end)
     {
         _end = end;
-        _canSkip = canSkip;
         MyGameObject.SetActive(true);
         MyVideoPlayer.clip = clip;
         MyVideoPlayer.loopPointReached += _onVideoEnd;
         MyVideoPlayer.Play();
-    }
-
-    void Update()
-    {
-        if (_canSkip && _end != null && Input.GetMouseButtonDown(0))
-        {
-            _onVideoEnd(MyVideoPlayer);
-        }
     }
 
     void _onVideoEnd(VideoPlayer source)

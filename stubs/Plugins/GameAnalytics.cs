@@ -10,7 +10,7 @@ namespace GameAnalyticsSDK
 
     public enum GAAdType { Undefined, RewardedVideo, Interstitial }
 
-    public enum GAProgressionStatus { Undefined, Start, Complete, Fail }
+    public enum GAProgressionStatus { Undefined, Start, Fail }
 
     public enum GAResourceFlowType { Undefined, Source, Sink }
 

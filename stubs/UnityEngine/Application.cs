@@ -4,7 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, WindowsPlayer, LinuxPlayer }
+    public enum RuntimePlatform { Android }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
@@ -49,8 +49,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
-        public static float fixedTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;

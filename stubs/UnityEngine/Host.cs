@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<(MonoBehaviour owner, string name, float due)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(float due, Action action)> scheduled = new List<(float, Action)>();
-        static readonly List<(Object obj, float due)> destroys = new List<(Object, float)>();
+        static readonly List<Object> destroys = new List<Object>();
         internal static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         internal static readonly List<string> sceneNames = new List<string>();
         internal static readonly List<SceneData> scenes = new List<SceneData>();
@@ -53,7 +53,6 @@ namespace UnityEngine
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
             Time.unscaledTime += dt;
-            Time.realtimeSinceStartup += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
 
@@ -67,7 +66,6 @@ namespace UnityEngine
             while (fdt > 0 && fixedAccum >= fdt)
             {
                 fixedAccum -= fdt;
-                Time.fixedTime += fdt;
                 Time.deltaTime = fdt;
                 foreach (var g in objects.ToArray())
                     if (!g.dead && g.live && g.activeInHierarchy) foreach (var rb in g.GetComponents<Rigidbody2D>()) rb.Step(fdt);
@@ -84,21 +82,19 @@ namespace UnityEngine
             }
             foreach (var s in scheduled.ToArray())
                 if (s.due <= Time.time) { scheduled.Remove(s); Try(s.action); }
-            Resume(false);
+            Resume();
 
             Send("LateUpdate");
-            Resume(true);
 
             var ops = pendingScenes.ToArray();
             pendingScenes.Clear();
             foreach (var op in ops) LoadNow(op.name, op.mode, op.unload, op.op);
 
-            while (true)
+            while (destroys.Count > 0)
             {
-                var due = destroys.FindAll(x => x.due <= Time.time);
-                if (due.Count == 0) break;
-                destroys.RemoveAll(x => x.due <= Time.time);
-                foreach (var x in due) DestroyNow(x.obj);
+                var due = destroys.ToArray();
+                destroys.Clear();
+                foreach (var x in due) DestroyNow(x);
             }
         }
 
@@ -127,7 +123,7 @@ namespace UnityEngine
             active = new SceneData { name = "" };
             scenes.Add(active);
             SceneManager.ClearEvents();
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.fixedTime = 0;
+            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
             Time.fixedDeltaTime = 0.02f;
@@ -187,12 +183,12 @@ namespace UnityEngine
             foreach (var b in behaviours.ToArray()) if (b.onNow && b.started) Call(b, message);
         }
 
-        static void Resume(bool endOfFrame)
+        static void Resume()
         {
             foreach (var co in coroutines.ToArray())
             {
                 if (!co.done && (co.owner.dead || !co.owner.go.activeInHierarchy)) co.done = true;
-                if (!co.done && co.Ready(endOfFrame)) co.Step();
+                if (!co.done && co.Ready()) co.Step();
             }
             coroutines.RemoveAll(c => c.done);
         }
@@ -231,7 +227,7 @@ namespace UnityEngine
         }
 
         // destroying: queued to the end of the frame, or now
-        internal static void QueueDestroy(Object obj, float t) => destroys.Add((obj, Time.time + t));
+        internal static void QueueDestroy(Object obj) => destroys.Add(obj);
 
         internal static void DestroyNow(Object o)
         {

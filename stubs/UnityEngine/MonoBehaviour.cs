@@ -18,14 +18,12 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = this, routine = routine };
+            var co = new Coroutine { owner = this };
             co.stack.Push(routine);
             Host.coroutines.Add(co);
             co.Step();
             return co;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Host.coroutines) if (c.owner == this && c.routine == routine) c.done = true; }
     }
 
     public class YieldInstruction { }
@@ -35,14 +33,6 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -55,19 +45,16 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal int frame;
         internal float until;
         internal bool done;
 
-        internal bool Ready(bool endOfFrame)
+        internal bool Ready()
         {
-            if (wait is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame || Time.frameCount <= frame) return false;
+            if (Time.frameCount <= frame) return false;
             if (wait is WaitForSeconds) return Time.time >= until;
-            if (wait is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= until;
             if (wait is Coroutine c) return c.done;
             if (wait is AsyncOperation op) return op.isDone;
             return true;
@@ -92,7 +79,6 @@ namespace UnityEngine
                 wait = y;
                 frame = Time.frameCount;
                 if (y is WaitForSeconds w) until = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime r) until = Time.realtimeSinceStartup + r.seconds;
                 return;
             }
         }

@@ -32,19 +32,17 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => o != null;
 
-        public static void Destroy(Object obj, float t = 0) { if (obj != null) Host.QueueDestroy(obj, t); }
+        public static void Destroy(Object obj) { if (obj != null) Host.QueueDestroy(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             var g = obj is Component c ? c.go : obj as GameObject;
             if (g != null) g.transform.root.go.scene = Host.ddol;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, (position, rotation));
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
-        static Object Clone(Object original, Transform parent, bool stays, (Vector3, Quaternion)? pose)
+        static Object Clone(Object original, Transform parent)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original is Component oc ? oc.go : original as GameObject;
@@ -62,9 +60,7 @@ namespace UnityEngine
                 root = cl.Shell(srcGo, null);
                 cl.Fill();
                 root.name = srcGo.name + "(Clone)";
-                var t = root.transform;
-                if (parent != null) t.SetParent(parent, stays);
-                if (pose.HasValue) { t.position = pose.Value.Item1; t.rotation = pose.Value.Item2; }
+                if (parent != null) root.transform.SetParent(parent, false);
             }, false);
             return original is Component ? (Object)cl.map[original] : root;
         }

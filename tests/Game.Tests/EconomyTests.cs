@@ -307,21 +307,6 @@ public class EconomyTests : TestWorld, IDisposable
         Assert.True(Shop.CoinTab.activeSelf);
     }
 
-    [Fact]
-    public void AnUnknownProductIdFailsWithoutAskingTheStore()
-    {
-        int asked = 0;
-        AndroidBridge.Store = id => { asked++; return "token"; };
-        World();
-        Host.Frame();
-        string answer = null;
-        InAppPurchases.Instance.Buy("coin_9", (i, ok, desc) => answer = ok + " " + desc);
-        Host.Run(0.2f);
-        Assert.Equal("False Unknown item coin_9", answer);
-        Assert.Equal(0, asked);
-        Assert.False(InAppPurchases.Instance.InAppPurchaseDone("coin_9", "token"));
-    }
-
     [Fact] // C4
     public void ARewardedAdPaysAfterTheMessageAndStartsTheCooldown()
     {

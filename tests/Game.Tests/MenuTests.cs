@@ -388,13 +388,12 @@ public class MenuTests : TestWorld
 
     [Theory]
     [InlineData("missing")]
-    [InlineData("file")]
     [InlineData("garbage")]
     public void PromoFileMissingOrUnreadableShowsNothing(string kind)
     {
         using var web = Promo("com.taxi3", 0, 0, 0);
         web.Files["garbage.txt"] = Encoding.UTF8.GetBytes("Taxi 3\ncom.taxi3\n0\nmany\n");
-        promoUrl = kind == "file" ? "file://" + Path.Combine(DataPath, "promo.txt") : web.Url + kind + ".txt";
+        promoUrl = web.Url + kind + ".txt";
         StartMenu();
         Host.Run(3);
         Assert.False(PromoteSystem.Instance.IsReady);

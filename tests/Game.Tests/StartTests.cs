@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -51,5 +52,9 @@ public class StartTests : TestWorld
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Menu" && MainMusic.Instance.IsPlaying
             && !Core.Instance.BlackPageRefrence.BlackObject.activeSelf, 10));
         Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
+        Host.Run(3);
+        Menu.Instance.ShowCredits();
+        var credits = (CreditsWindow)typeof(Menu).GetField("_credits", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Menu.Instance);
+        Assert.Equal(-600, credits.contentTransform.anchoredPosition.y); // the credits open at their top
     }
 }
