@@ -115,12 +115,12 @@ public class CoinSystem : MonoBehaviour
     private void Instance_OnDiscountPrice(float obj)
     {
         _discount = obj;
-        // A factor below 1 shows the banner with (1 - obj) * 100 appended to a fixed prefix, so
+        // A factor below 1 shows the banner with (1 - obj) * 100, rounded, after a fixed prefix, so
         // 0.75 shows 25; a factor of 1 or more hides it.
         if (obj < 1f)
         {
             DiscountBoard.SetActive(true);
-            DiscountBoardText.text = "ﻒﯿﻔﺨﺗ %" + ((1 - obj) * 100).ToString();
+            DiscountBoardText.text = "ﻒﯿﻔﺨﺗ %" + Mathf.RoundToInt((1 - obj) * 100);
 
         }
         else

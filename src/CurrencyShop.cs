@@ -166,7 +166,7 @@ public class CurrencyShop : MonoBehaviour
             for (int i = 0; i < DiscountBoard.Length; i++)
             {
                 DiscountBoard[i].SetActive(true);
-                DiscountBoardText[i].text = "ﻒﯿﻔﺨﺗ %" + ((1-ServerSystem.Instance.GetDiscount)*100).ToString();
+                DiscountBoardText[i].text = "ﻒﯿﻔﺨﺗ %" + Mathf.RoundToInt((1-ServerSystem.Instance.GetDiscount)*100);
             }
         }
         else
@@ -335,6 +335,18 @@ public class CurrencyShop : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (WellcomeOfferIsAvailble)
+        {
+            WellcomeOfferCurrentTimer += Time.deltaTime;
+            if (WellcomeOfferCurrentTimer >= WellcomeOfferValidateTime)
+            {
+                CheckWellcomeOfferAvailble();
+            }
+            else
+            {
+                WellcomeOfferTimerText.text = MathHelper.GetTimeString(Mathf.RoundToInt(WellcomeOfferValidateTime - WellcomeOfferCurrentTimer));
+            }
+        }
     }
 
 

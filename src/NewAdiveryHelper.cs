@@ -37,8 +37,7 @@ public class NewAdiveryHelper : InterestialAdSystemBase
         // Add Listener
         Adivery.AddListener(listenerInterstitial);
         
-        // Both placements are requested once here. The code below never calls Prepare again after
-        // an ad is shown.
+        // Both placements are requested here first, and again after each close.
         Adivery.PrepareRewardedAd(RewardAd_ID);
         Adivery.PrepareInterstitialAd(Force_ID);
     }
@@ -48,6 +47,8 @@ public class NewAdiveryHelper : InterestialAdSystemBase
         // Every interstitial close is reported as Showed, since no reward data comes with it.
         _done?.Invoke(AdShowResult.Showed, "");
         _done = null;
+        isAvailble_force = false;
+        Adivery.PrepareInterstitialAd(Force_ID);
     }
 
     public void OnInterstitialAdLoaded(object caller, string placementId)
@@ -67,6 +68,8 @@ public class NewAdiveryHelper : InterestialAdSystemBase
             isAvailble_force = false;
         }
         Debug.Log("placement: " + error.PlacementId + " error: " + error.Reason);
+        _done?.Invoke(AdShowResult.Failed, "");
+        _done = null;
     }
 
 
@@ -89,6 +92,8 @@ public class NewAdiveryHelper : InterestialAdSystemBase
         }
 
         _done = null;
+        isAvailble_reward = false;
+        Adivery.PrepareRewardedAd(RewardAd_ID);
     }
 
     public override bool IsRewardAdAvailable

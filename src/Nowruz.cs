@@ -56,6 +56,13 @@ public class Nowruz : MonoBehaviour
     private GameObject _eydiObj;
     void Start()
     {
+        // Until the title data arrives the button is hidden and the check waits for its event.
+        if (!ServerSystem.Instance.GiftUpdated)
+        {
+            _eydiObj.SetActive(false);
+            ServerSystem.Instance.OnGiftEvent += Start;
+            return;
+        }
         if (ServerSystem.Instance.Gifts.Contains("Nowruz"))
         {
             if (lgcf == DateTime.Now.DayOfYear)
@@ -77,6 +84,10 @@ public class Nowruz : MonoBehaviour
         {
             gameObject.SetActive(false);
         }
+    }
+    private void OnDestroy()
+    {
+        ServerSystem.Instance.OnGiftEvent -= Start;
     }
     public void OnEydiClick()
     {

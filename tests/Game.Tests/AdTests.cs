@@ -70,8 +70,25 @@ public class AdTests : TestWorld, IDisposable
         ads.SetDisabledSystems(1);
         Assert.Equal(new[] { AdShowResult.Showed }, Show(ads));
         Assert.Equal(new[] { AdShowResult.Showed }, Show(ads, true));
-        Assert.False(Adivery.IsLoaded("new-reward") || Adivery.IsLoaded("new-force"));
+        Assert.True(Adivery.IsLoaded("new-reward") && Adivery.IsLoaded("new-force"));
         Assert.Equal(4, Counted);
+    }
+
+    [Fact]
+    public void NewAdiveryHelperPlaysASecondRewardedAndForcedAd()
+    {
+        var ads = Manager(10, NewHelper());
+        foreach (bool force in new[] { false, false, true, true })
+            Assert.Equal(new[] { AdShowResult.Showed }, Show(ads, force));
+    }
+
+    [Fact]
+    public void NewAdiveryHelperAnswersAShowErrorFailed()
+    {
+        var ads = Manager(10, NewHelper());
+        Adivery.Outcome = AdOutcome.ShowError;
+        Assert.Equal(new[] { AdShowResult.Failed }, Show(ads));
+        Assert.False(ads.IsAdOnRunning);
     }
 
     [Fact]

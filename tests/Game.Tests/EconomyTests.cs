@@ -269,6 +269,29 @@ public class EconomyTests : TestWorld, IDisposable
     }
 
     [Fact]
+    public void DiscountBoardsShowTheRoundedPercent()
+    {
+        World("DiscountPrice", "0.8");
+        Online();
+        Shop.ShowTab(CurrencyShop.Tab.Coin);
+        Assert.Equal(("ﻒﯿﻔﺨﺗ %20", "ﻒﯿﻔﺨﺗ %20"), (Coins.DiscountBoardText.text, Shop.DiscountBoardText[0].text));
+    }
+
+    [Fact]
+    public void TheWelcomeOfferClockRunsDownAndClosesTheOfferAtZero()
+    {
+        World();
+        Host.Frame();
+        Shop.ShowTab(CurrencyShop.Tab.SpecialOffer);
+        Host.Run(2);
+        Assert.Equal("59:58", Shop.WellcomeOfferTimerText.text);
+        ObscuredPrefs.SetLong("WellcomeOfferStartTime", DateTime.Now.AddHours(-1).Ticks); // the phone's clock runs on with the game
+        Host.Run(3598, 1);
+        Assert.True(Shop.SpecialOfferPageDontHaveAny.activeSelf);
+        Assert.False(Shop.WellComeOfferButtonObject.activeSelf || Shop.SpecialOfferAlertObj.activeSelf);
+    }
+
+    [Fact]
     public void AnExpiredWelcomeOfferIsGoneForGood()
     {
         AndroidBridge.Store = id => "token";
@@ -567,6 +590,18 @@ public class EconomyTests : TestWorld, IDisposable
         gift.OnEydiClick();
         Assert.Null(Shown);
         Assert.Equal(1500, Coins.Coin);
+    }
+
+    [Fact]
+    public void TheNowruzGiftShowsOnTheFirstMenuAfterLaunch()
+    {
+        PlayFabServer.Titles[GameScenes.TitleId] = new Dictionary<string, string> { ["DiscountPrice"] = "0.8", ["Nowruz"] = "1" };
+        Scenes.SetCatchScene(SceneEnum.Menu);
+        GameScenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Core");
+        Assert.True(Host.RunUntil(() => Menu.Instance && ServerSystem.Instance.GiftUpdated, 10));
+        var gift = Menu.Instance.GetComponentInChildren<Nowruz>(true);
+        Assert.True(gift.gameObject.activeSelf && gift.transform.GetChild(0).gameObject.activeSelf);
     }
 
     [Fact]
