@@ -43,15 +43,19 @@ public class DirtProducer : MonoBehaviour
     public static int glassCleanDirtsInRow = 0;
     public static int mopDirtsInRow = 0;
 
-    private void Start()
+    private void Awake()
     {
-        // Every instance resets the static counters in Start, which is fine while all spots start
-        // together; a spot enabled later would wipe the live counts.
+        // Every instance resets the static counters in Awake, before any Start dirties the
+        // tutorial's spot; a spot enabled later would still wipe the live counts.
         dirtyPlacesAmountType1 = 0;
         dirtyPlacesAmountType2 = 0;
         glassCleanDirtsInRow = 0;
         mopDirtsInRow = 0;
         totalDirtyPlaces = 0;
+    }
+
+    private void Start()
+    {
         myDirtSprite = myDirt.GetComponent<SpriteRenderer>();
 
         dirtAlpha = maxDirtAlpha;

@@ -26,12 +26,15 @@ public class Engine : MonoBehaviour
 
     public bool NeedRepair => needRepair;
 
+    protected void Awake()
+    {
+        // The static count is reset in every engine's Awake, clearing the value left over from a
+        // previous scene before any Start breaks the tutorial's engine.
+        totalBrokenEngines = 0;
+    }
+
     protected void Start()
     {
-        // The static count is reset in every engine's Start, clearing the value left over from a
-        // previous scene.
-        totalBrokenEngines = 0;
-
         if (SceneManager.GetActiveScene().name == TutManager.instance.sceneName && PlayerPrefs.GetInt(TutManager.instance.sceneName, 0) == 0 && shouldBeFirstBrokenForTut)
         {
             GetBroken();
@@ -76,8 +79,7 @@ public class Engine : MonoBehaviour
         repairMan.PlayDialogue(AudioDialogueType.placeRemoved);
     }
     /// <summary>
-    /// The base registers with repairMan before subclasses check the cap, so it runs even when the
-    /// cap blocks the break.
+    /// Subclasses call this only once their cap check lets the break happen.
     /// </summary>
     public virtual void GetBroken()
     {

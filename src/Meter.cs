@@ -19,13 +19,12 @@ public class Meter : Engine
         bigGreenLight.SetActive(true);        
     }
     /// <summary>
-    /// Once the cap is reached the meter stays unbroken, though base.GetBroken has already
-    /// registered it.
+    /// Once the cap is reached the meter stays unbroken and base.GetBroken does not register it.
     /// </summary>
     public override void GetBroken()
     {
-        base.GetBroken();                
         if (totalBrokenEngines >= maxTotalBrokenEngines) return;
+        base.GetBroken();
         totalBrokenEngines++;
         needRepair = true;
         lightsSprite.sprite = redLights;

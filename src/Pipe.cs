@@ -21,8 +21,8 @@ public class Pipe : Engine
     /// </summary>
     public override void GetBroken()
     {
-        base.GetBroken();
         if (totalBrokenEngines >= maxTotalBrokenEngines) return;
+        base.GetBroken();
         totalBrokenEngines++;
         needRepair = true;        
 

@@ -41,6 +41,12 @@ public class Story_GamePlay : SceneController
         _refrence = null;
     }
 
+    public void SetRain(bool rain)
+    {
+        if (OnChangeRain != null)
+            OnChangeRain(rain);
+    }
+
     public void SetEnvironmentVolume(float f)
     {
         Debug.Log("SetEnvironmentVolume:" + f);

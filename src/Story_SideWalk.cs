@@ -8,14 +8,16 @@ public class Story_SideWalk : MonoBehaviour
     private void Start()
     {
         _rainDrops.SetActive(false);
+        OnEnable();
     }
 
     private void OnEnable()
     {
-        // Guarded because this may enable before or after Story_GamePlay exists; if missing no
-        // rain is shown.
+        // Guarded because this may enable before Story_GamePlay exists; Start then subscribes
+        // again, and the removal first keeps it to one subscription.
         if (Story_GamePlay.Instance)
         {
+            Story_GamePlay.Instance.OnChangeRain -= Instance_OnChangeRain;
             Story_GamePlay.Instance.OnChangeRain += Instance_OnChangeRain;
         }
     }

@@ -31,14 +31,14 @@ public class Tank : Engine
 
     public override void GetBroken()
     {
-        base.GetBroken();
-        // Once the shared cap is reached the call returns and the tank stays working, although
-        // base.GetBroken has already run.
+        // Once the shared cap is reached the call returns and the tank stays working, before
+        // base.GetBroken registers it.
         if(totalBrokenEngines >= maxTotalBrokenEngines)
         {
             return;
         }
 
+        base.GetBroken();
         totalBrokenEngines++;
         needRepair = true;
         tankNeedle.transform.rotation = Quaternion.Euler(0, 0, Random.Range(minRedRange, maxRedRange));

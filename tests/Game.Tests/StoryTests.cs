@@ -443,6 +443,27 @@ public class StoryTests : TestWorld, System.IDisposable
         Assert.Equal("Night shift", Board._taskText.text);
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void SetRainShowsAndHidesTheSidewalkRainWhicheverWakesFirst(bool sidewalkFirst)
+    {
+        Story_SideWalk walk = null; GameObject rain = null;
+        void Sidewalk() => walk = Set(Add<Story_SideWalk>("SideWalk"), "_rainDrops", rain = Go("Rain"));
+        // the baker's jobs are made while the scene is built, before GamePlay joins it
+        Start(sidewalkFirst ? () => { Sidewalk(); return new[] { new Job { Type = JobType.Custom } }; } : null);
+        if (!sidewalkFirst) Host.Build(Sidewalk);
+        Host.Frame();
+        Assert.False(rain.activeSelf);
+        G.SetRain(true);
+        Assert.True(rain.activeSelf);
+        G.SetRain(false);
+        Assert.False(rain.activeSelf);
+        walk.gameObject.SetActive(false);
+        G.SetRain(true);
+        Assert.False(rain.activeSelf);
+    }
+
     [Fact]
     public void FreezesNestAndBlocksLimitTheWalk()
     {
