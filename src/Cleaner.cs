@@ -176,6 +176,12 @@ public class Cleaner : MonoBehaviour
             StopCleaning();
             allActiveDirts.Remove(currentDirt);
             currentDirt = null;
+            // Falls back to another overlapped dirt so it can be cleaned without leaving it.
+            if (allActiveDirts.Count > 0)
+            {
+                currentDirt = allActiveDirts[0];
+                cleanButton.SetActive(true);
+            }
 
             if (SceneManager.GetActiveScene().name == TutManager.instance.sceneName && PlayerPrefs.GetInt(TutManager.instance.sceneName, 0) == 0)
             {
@@ -249,18 +255,12 @@ public class Cleaner : MonoBehaviour
 
     public void RemoveDirtProducer(DirtProducer dirtProducer)
     {
-        // Turns off only one side's arrow; FixedUpdate turns it back on if dirt remains on that
-        // side.
+        // Turns off both arrows, as the player may have walked past this dirt since its arrow lit;
+        // FixedUpdate turns back on each side where dirt remains.
         if (dirtProducers.Contains(dirtProducer))
         {
-            if (dirtProducer.transform.position.x < transform.position.x)
-            {
-                leftIndicator.SetActive(false);
-            }
-            else
-            {
-                rightIndicator.SetActive(false);
-            }
+            leftIndicator.SetActive(false);
+            rightIndicator.SetActive(false);
 
             dirtProducers.Remove(dirtProducer);
         }

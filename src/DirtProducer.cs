@@ -64,6 +64,11 @@ public class DirtProducer : MonoBehaviour
             if (shouldBeFirstPollutedForTut)
             {
                 EnableDirt();
+                // Raised by hand as GenerateDirt does, so DisableDirt's decrease is matched.
+                if (dirtProducerType == 1)
+                    dirtyPlacesAmountType1++;
+                else if (dirtProducerType == 2)
+                    dirtyPlacesAmountType2++;
             }
         }
     }

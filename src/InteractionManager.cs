@@ -18,10 +18,12 @@ public class InteractionManager : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        // Overwritten on every trigger entry, so only the last entered collider is tracked.
-        currentInteractable = other.GetComponent<IInteractable>();
-        if (currentInteractable != null)
+        // Overwritten on every interactable's entry, so only the last entered one is tracked; other
+        // colliders leave it as it is.
+        IInteractable interactable = other.GetComponent<IInteractable>();
+        if (interactable != null)
         {
+            currentInteractable = interactable;
             Debug.Log("Interact: " + currentInteractable.CanInteract());
             if (currentInteractable.CanInteract())
             {
@@ -38,8 +40,8 @@ public class InteractionManager : MonoBehaviour
             cancableObj.OnCancleInteraction();
         }
         
-        // Any exit clears the current target, even one from a different collider.
-        if (currentInteractable != null)
+        // Only leaving the current target clears it.
+        if (currentInteractable != null && other.GetComponent<IInteractable>() == currentInteractable)
         {
             currentInteractable = null;
             interactButton.gameObject.SetActive(false);

@@ -251,13 +251,12 @@ public class InteractivePoint : MonoBehaviour
                         {
                             if (Jobs[index].Item.Npc != null)
                                 Jobs[index].Item.Npc.LookAtPlayer(Story_GamePlay.Instance.MyCharacter.MyDriver.MyTransform.position.x);
-                            // Here the NPC is turned back only after DoneJob, which may already
-                            // have started the next job.
+                            // The NPC is turned back before DoneJob, which may start the next job.
                             ConversationSystem.Instance.PlayConversation(Jobs[index].Item.FailConversation, (end) =>
                              {
-                                 DoneJob(index, false);
                                  if (Jobs[index].Item.Npc != null)
                                      Jobs[index].Item.Npc.LookNormal();
+                                 DoneJob(index, false);
                              });
                         }
                         else

@@ -84,9 +84,9 @@ public class Mover : MonoBehaviour
             return;
         }
 
-        // Speed is scaled by deltaTime here, so this must be called every frame while the button
-        // is held; vertical velocity is kept so gravity still applies.
-        rigidBody.velocity = new Vector2(-speed * Time.deltaTime , rigidBody.velocity.y);
+        // Speed is in units per second, whatever the frame rate; vertical velocity is kept so
+        // gravity still applies.
+        rigidBody.velocity = new Vector2(-speed, rigidBody.velocity.y);
         transform.localScale = new Vector3(-1,1,1);
 
         // The dialogue sprite is mirrored along with the character; its Y scale of 1.6 must match
@@ -104,7 +104,7 @@ public class Mover : MonoBehaviour
             return;
         }
 
-        rigidBody.velocity = new Vector2(speed * Time.deltaTime, rigidBody.velocity.y);
+        rigidBody.velocity = new Vector2(speed, rigidBody.velocity.y);
         transform.localScale = new Vector3(1, 1, 1);
 
         if (dialogueOrderSprite != null)

@@ -98,9 +98,9 @@ public class Passenger : MonoBehaviour
             int randomIndex = Random.Range(0, myDialogues.Length);
             if(lastClip != null)
             {
-                // Re-rolls so the same clip does not play twice in a row; with one clip, repeats
-                // are allowed.
-                while (myDialogues.Length > 1 && myDialogues[randomIndex] == lastClip)
+                // Re-rolls so the same clip does not play twice in a row; when every clip is the
+                // last one, repeats are allowed.
+                while (System.Array.Exists(myDialogues, c => c != lastClip) && myDialogues[randomIndex] == lastClip)
                 {
                     randomIndex = Random.Range(0, myDialogues.Length);
                 }

@@ -25,8 +25,12 @@ public class PickManager : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        // Any trigger replaces the current item, so overlapping items leave only the most recently
-        // entered one pickable.
+        // Any item's trigger replaces the current item, so overlapping items leave only the most
+        // recently entered one pickable; a collider without an item changes nothing.
+        if (other.GetComponent<IPickable>() == null)
+        {
+            return;
+        }
         currentPickable = other.GetComponent<IPickable>();
         lastPickable = other.GetComponent<IPickable>();
 

@@ -37,9 +37,9 @@ public class PlayerAudio : MonoBehaviour
                 int clipIndex = UnityEngine.Random.Range(0, dialouges[i].dialogueClips.Length);
                 if (lastClip != null)
                 {
-                    // Re-rolls to avoid playing the previous clip twice in a row. A single-clip
-                    // entry repeats.
-                    while (dialouges[i].dialogueClips.Length > 1 && dialouges[i].dialogueClips[clipIndex] == lastClip)
+                    // Re-rolls to avoid playing the previous clip twice in a row. An entry whose
+                    // every clip is the previous one repeats.
+                    while (System.Array.Exists(dialouges[i].dialogueClips, c => c != lastClip) && dialouges[i].dialogueClips[clipIndex] == lastClip)
                     {
                         clipIndex = UnityEngine.Random.Range(0, dialouges[i].dialogueClips.Length);
                     }

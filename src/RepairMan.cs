@@ -60,8 +60,8 @@ public class RepairMan : MonoBehaviour
 
     private void FixedUpdate()
     {
-        // Only turns arrows on; they are turned off in RemoveBrokenEngine when that engine leaves
-        // the list.
+        // Only turns arrows on; they are turned off in RemoveBrokenEngine when an engine leaves the
+        // list.
         if (brokenEngines.Count > 0)
         {
             for (int i = 0; i < brokenEngines.Count; i++)
@@ -218,16 +218,11 @@ public class RepairMan : MonoBehaviour
     {
         if (brokenEngines.Contains(brokenEngine))
         {
-            // Turns off the arrow for this engine's side even if other broken engines are still on
-            // that side; FixedUpdate turns it back on in the next physics step.
-            if (brokenEngine.transform.position.x < transform.position.x)
-            {
-                leftIndicator.SetActive(false);
-            }
-            else
-            {
-                rightIndicator.SetActive(false);
-            }
+            // Turns off both arrows, as the player may have walked past this engine since its arrow
+            // lit, even if other broken engines remain; FixedUpdate turns back on each side that
+            // still has one in the next physics step.
+            leftIndicator.SetActive(false);
+            rightIndicator.SetActive(false);
 
             brokenEngines.Remove(brokenEngine);
         }

@@ -88,8 +88,8 @@ public class StoryData : MonoBehaviour
     {
         get
         {
-            // With IsDebug the getter returns the inspector value, while the setter still writes
-            // the saved value.
+            // With IsDebug the getter returns the inspector value; the setter writes both, so the
+            // two stay in step.
             if (IsDebug)
             {
                 return CurrentEpisodeD;
@@ -99,6 +99,7 @@ public class StoryData : MonoBehaviour
         set
         {
             UserData.SetInt(SaveName + "_Story_CurrentEpisode", value);
+            CurrentEpisodeD = value;
         }
     }
 
@@ -115,6 +116,7 @@ public class StoryData : MonoBehaviour
         set
         {
             UserData.SetInt(SaveName + "_Story_CurrentCheckPoint", value);
+            CurrentCheckPointD = value;
         }
     }
 

@@ -26,8 +26,8 @@ public  class Story_Camera : MonoBehaviour
     void Start()
     {
 
-        // Width and height are computed once from the orthographic size at start, so later zoom
-        // changes do not update the clamp or the visibility test.
+        // Width and height start from the orthographic size; CheckPos keeps them at the current
+        // profile's zoom for the clamp and the visibility test.
         height = MyCamera.orthographicSize * 2;
         width = height * MyCamera.aspect;
 
@@ -104,6 +104,10 @@ public  class Story_Camera : MonoBehaviour
     /// </summary>
     private Vector3 CheckPos(Vector3 p)
     {
+        // The view the camera snaps or eases to is the current profile's zoom.
+        height = GetCurrentProfile().Zoom * 2;
+        width = height * MyCamera.aspect;
+
         if(p.x + width  / 2 > Story_EnvManager.Instance.GetEnv().RightLimit)
         {
             p.x = Story_EnvManager.Instance.GetEnv().RightLimit - width / 2;
@@ -137,7 +141,8 @@ public  class Story_Camera : MonoBehaviour
 
 
     /// <summary>
-    /// Tests against the view rectangle measured at start, centred on the camera position.
+    /// Tests against the view rectangle of the current profile's zoom, centred on the camera
+    /// position.
     /// </summary>
     public bool IsInCamera(Vector3 pos)
     {

@@ -317,8 +317,8 @@ public class Story_GamePlay : SceneController
             {
                 CurrentPoint.Visual.SetOpen(false);
             }
+            CurrentPoint = null;
         }
-        CurrentPoint = null;
     }
 
     public void ActiveZoneJobIsDone(InteractivePoint zone, int indexOfJob)

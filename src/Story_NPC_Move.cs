@@ -44,16 +44,25 @@ public class Story_NPC_Move : MonoBehaviour
     }
 
     /// <summary>
-    /// OnEnable and Start both call Init, and the guard makes the setup run once.
+    /// OnEnable and Start both call Init, and the guard makes the setup run once per enable.
     /// </summary>
     private void OnEnable()
     {
         Init();
-        // Subscriptions are added on every enable but removed only on destroy, so disabling and
-        // re-enabling doubles the handlers.
+        // Subscriptions are added on every enable and removed on disable, so re-enabling does not
+        // double the handlers.
         GameEvents.EventManager.Instance.OnAddNewTriggerEvent += Instance_OnAddNewTriggerEvent;
         GameEvents.EventManager.Instance.OnUpdateTriggerEvent += Instance_OnUpdateTriggerEvent;
         GameEvents.EventManager.Instance.OnStartTriggerEvent += Instance_OnStartTriggerEvent;
+    }
+
+    private void OnDisable()
+    {
+        // Cleared so the next OnEnable recomputes the position from the events stored meanwhile.
+        isInited = false;
+        GameEvents.EventManager.Instance.OnAddNewTriggerEvent -= Instance_OnAddNewTriggerEvent;
+        GameEvents.EventManager.Instance.OnUpdateTriggerEvent -= Instance_OnUpdateTriggerEvent;
+        GameEvents.EventManager.Instance.OnStartTriggerEvent -= Instance_OnStartTriggerEvent;
     }
 
     private void OnDestroy()
@@ -130,14 +139,17 @@ public class Story_NPC_Move : MonoBehaviour
     {
         Debug.Log("Set pos: " + x);
         // Faces the direction of travel before moving; setting the same x keeps the left-facing
-        // branch.
-        if (x > m_transform.position.x)
+        // branch. During a walk goLerp's facing is kept until the last step.
+        if (!isLerp || lerpF >= 1)
         {
-            m_transform.localScale = new Vector3(Mathf.Abs(m_transform.localScale.x), m_transform.localScale.y, m_transform.localScale.z);
-        }
-        else
-        {
-            m_transform.localScale = new Vector3(-Mathf.Abs(m_transform.localScale.x), m_transform.localScale.y, m_transform.localScale.z);
+            if (x > m_transform.position.x)
+            {
+                m_transform.localScale = new Vector3(Mathf.Abs(m_transform.localScale.x), m_transform.localScale.y, m_transform.localScale.z);
+            }
+            else
+            {
+                m_transform.localScale = new Vector3(-Mathf.Abs(m_transform.localScale.x), m_transform.localScale.y, m_transform.localScale.z);
+            }
         }
 
         setPos_temp = m_transform.position;

@@ -41,8 +41,12 @@ public class Story_NPC_Move2 : MonoBehaviour
 
     private void OnDisable()
     {
-        // Cleared so the next OnEnable recomputes the position from the stored events.
+        // Cleared so the next OnEnable recomputes the position from the stored events; the
+        // handlers are removed so re-enabling does not double them.
         isInited = false;
+        EventManager.Instance.OnAddNewTriggerEvent -= Instance_OnAddNewTriggerEvent;
+        EventManager.Instance.OnUpdateTriggerEvent -= Instance_OnUpdateTriggerEvent;
+        EventManager.Instance.OnStartTriggerEvent -= Instance_OnStartTriggerEvent;
     }
 
     private void OnDestroy()
@@ -125,18 +129,21 @@ public class Story_NPC_Move2 : MonoBehaviour
     }
 
     /// <summary>
-    /// Also turns the sprite toward x before moving; callers that need a fixed facing call setFront
-    /// afterwards.
+    /// Also turns the sprite toward x before moving, except during a walk, which keeps goLerp's
+    /// facing until the last step; callers that need a fixed facing call setFront afterwards.
     /// </summary>
     private void setPos(float x)
     {
-        if (x > m_transform.position.x)
+        if (!isLerp || lerpF >= 1)
         {
-            m_transform.localScale = new Vector3(Mathf.Abs(m_transform.localScale.x), m_transform.localScale.y, m_transform.localScale.z);
-        }
-        else
-        {
-            m_transform.localScale = new Vector3(-Mathf.Abs(m_transform.localScale.x), m_transform.localScale.y, m_transform.localScale.z);
+            if (x > m_transform.position.x)
+            {
+                m_transform.localScale = new Vector3(Mathf.Abs(m_transform.localScale.x), m_transform.localScale.y, m_transform.localScale.z);
+            }
+            else
+            {
+                m_transform.localScale = new Vector3(-Mathf.Abs(m_transform.localScale.x), m_transform.localScale.y, m_transform.localScale.z);
+            }
         }
 
         setPos_temp = m_transform.position;

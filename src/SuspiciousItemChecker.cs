@@ -163,10 +163,10 @@ public class SuspiciousItemChecker : MonoBehaviour, IInteractable, IInteractCanc
         if (randomNum < dialogueChance)
         {
             int myNum = Random.Range(0, dialogueClips.Length);
-            // Rerolls to avoid repeating the last clip; a single clip repeats.
+            // Rerolls to avoid repeating the last clip; when every clip is the last one, it repeats.
             if (lastClip != null)
             { 
-                while(dialogueClips.Length > 1 && dialogueClips[myNum] == lastClip)            
+                while(System.Array.Exists(dialogueClips, c => c != lastClip) && dialogueClips[myNum] == lastClip)            
                     myNum = Random.Range(0, dialogueClips.Length);
             }
             audioSource.PlayOneShot(dialogueClips[myNum]);

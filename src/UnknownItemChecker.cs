@@ -164,8 +164,8 @@ public class UnknownItemChecker : MonoBehaviour, IInteractable, IInteractCancabl
             int myNum = Random.Range(0, myDialogues.Length);
             if (lastClip != null)
             { 
-                // Same reroll as the suspicious checker; a single clip repeats.
-                while(myDialogues.Length > 1 && myDialogues[myNum] == lastClip)            
+                // Same reroll as the suspicious checker; when every clip is the last one, it repeats.
+                while(System.Array.Exists(myDialogues, c => c != lastClip) && myDialogues[myNum] == lastClip)            
                     myNum = Random.Range(0, myDialogues.Length);
             }
             audioSource.PlayOneShot(myDialogues[myNum]);

@@ -25,6 +25,7 @@ namespace Conversation
                     Dialogues[i].Vision = VisionAlign.Right;
                 }
             }
+            _SetDirty();
         }
         [ContextMenu("1 to 1")]
         public void Editor_SetSolvelia1to1()

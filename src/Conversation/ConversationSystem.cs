@@ -344,8 +344,8 @@ namespace Conversation
 
             if (Debug.isDebugBuild)
             {
-                // Debug builds can skip a conversation with Z, ending it as a success.
-                if (Input.GetKeyDown(KeyCode.Z))
+                // Debug builds can skip a playing conversation with Z, ending it as a success.
+                if (Input.GetKeyDown(KeyCode.Z) && IsPlaying)
                 {
                     FinalVisionFinished();
                 }

@@ -4,7 +4,7 @@ namespace GameEvents
 {
 	/// <summary>
 	/// Like EventTriggerBetween but every name in StartName (and EndName) must exist; subscriptions
-	/// are made once in Start and never removed.
+	/// are made once in Start and removed on destroy.
 	/// </summary>
 	public class EventTrigger_Multi : MonoBehaviour {
 
@@ -33,6 +33,12 @@ namespace GameEvents
 
 			EventManager.Instance.OnAddNewTriggerEvent += Instance_OnAddNewTriggerEvent;
 			EventManager.Instance.OnUpdateTriggerEvent += Instance_OnUpdateTriggerEvent;
+		}
+
+		private void OnDestroy()
+		{
+			EventManager.Instance.OnAddNewTriggerEvent -= Instance_OnAddNewTriggerEvent;
+			EventManager.Instance.OnUpdateTriggerEvent -= Instance_OnUpdateTriggerEvent;
 		}
 
 		void Instance_OnAddNewTriggerEvent(string eventName, bool isAuto)

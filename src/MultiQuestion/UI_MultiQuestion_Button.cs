@@ -41,6 +41,8 @@ namespace MultiQuestion
             MyAnimator.Play("Hidden");
             MyAnimator.SetTrigger("Reset");
 
+            // An earlier Init's pending start is dropped, so Start fires once, after this delay.
+            CancelInvoke("StartShowing");
             Invoke("StartShowing", delay);
         }
 
@@ -51,6 +53,7 @@ namespace MultiQuestion
 
         public void PlayGoneAnimation(bool isClicked)
         {
+            CancelInvoke("StartShowing");
             if (isClicked)
             {
                 MyAnimator.SetTrigger("Click");

@@ -11,6 +11,8 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Host.invokes.Add((this, methodName, Time.time + time));
 
+        public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(t => t.owner == this && t.name == methodName);
+
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!go.activeInHierarchy)

@@ -483,6 +483,44 @@ public class StoryTests : TestWorld, System.IDisposable
     }
 
     [Fact]
+    public void NpcsReenabledStepOncePerEventAndFaceTheirWalk()
+    {
+        Start();
+        var porter = Add<Story_NPC_Move>("Porter");
+        Set(porter, "m_transform", porter.transform, "m_animator", Anim(porter), "m_speed", 0.5f);
+        porter.Positions = new List<Story_NPC_Move.Position> { new Story_NPC_Move.Position { X = -5, Event = "Door_Open" }, new Story_NPC_Move.Position { X = 0, Event = "Baker_Talk" } };
+        var npcs = new Component[] { Walker, porter };
+        foreach (var n in npcs) { n.gameObject.SetActive(false); n.gameObject.SetActive(true); }
+        Host.Run(0.2f);
+        EventManager.Instance.AddEvent("Baker_Talk");
+        EventManager.Instance.AddEvent("Door_Open");
+        Host.Run(1);
+        Assert.All(npcs, n => Assert.Equal(1, n.transform.localScale.x));
+        Host.Run(2);
+        Assert.All(npcs, n => Assert.Equal(-5, n.transform.position.x));
+    }
+
+    [Fact]
+    public void ClearingAnotherZoneKeepsTheChosenOneAndItsJob()
+    {
+        Start(() => new[] { new Job { Type = JobType.Conversation, Conversation = Talk("Hot bread!") } });
+        Click(MarkerOf(Baker).Button);
+        G.SetNullCurrentZone(Far);
+        Assert.True(Host.RunUntil(() => Line == "Hot bread!", 5));
+    }
+
+    [Fact]
+    public void TheCameraClampsToTheViewOfItsProfilesZoom()
+    {
+        Start();
+        G.MyCamera.Profiles[0].Zoom = 8;
+        Player.position = new Vector3(17, -2);
+        G.MyCamera.FixPos();
+        Assert.Equal(20 - 8 * 16f / 9, G.MyCamera.Camera.position.x, 1);
+        Assert.True(G.MyCamera.IsInCamera(new Vector3(19, 0)));
+    }
+
+    [Fact]
     public void AFailedBuyKeepsTheShopOpenThenPlaysTheFailTalkWithoutTriggerOrCheckpoint()
     {
         Start(() => new[] { new Job { Type = JobType.Buy, EndTrigger = "Buy_Oven", ReachCheckPoint = true,
@@ -512,12 +550,15 @@ public class StoryTests : TestWorld, System.IDisposable
         Assert.Single(StoryData.Instance.Episodes[0].Data.Datas.Single().Events);
     }
 
-    [Fact]
-    public void CheckpointsMoveIntoTheNextEpisodeAndStopAtTheLast()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CheckpointsMoveIntoTheNextEpisodeAndStopAtTheLast(bool debug)
     {
         UserData.SetInt("City_Story_CurrentCheckPoint", 1);
         Start();
         var s = StoryData.Instance;
+        s.IsDebug = debug;
         s.ReachCheckPoint();
         Assert.Equal((1, 0), (s.CurrentEpisode, s.CurrentCheckPoint));
         s.ReachCheckPoint(); s.ReachCheckPoint();
