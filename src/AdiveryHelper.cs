@@ -192,7 +192,7 @@ public class AdiveryHelper : InterestialAdSystemBase
                 {
                     if (_done != null)
                         _done(AdShowResult.Failed,"");
-                    done = null;
+                    _done = null;
                 }
             }
             else
@@ -206,14 +206,14 @@ public class AdiveryHelper : InterestialAdSystemBase
                 {
                     if (_done != null)
                         _done(AdShowResult.Failed,"");
-                    done = null;
+                    _done = null;
                 }
             }
         }
         else
         {
-            if (_done != null)
-                _done(AdShowResult.Failed,"");
+            if (done != null)
+                done(AdShowResult.Failed,"");
             done = null;
         }
     }

@@ -469,9 +469,11 @@ public class CoinSystem : MonoBehaviour
     void goLerp(int index, int start, int end, Action result = null)
     {
         // While time is paused, Update's deltaTime is zero and a queued count would never advance.
-        // The text is therefore set to the end value directly, and result is not called.
+        // The text is therefore set to the end value directly, any queued count on that counter is
+        // dropped so it cannot write over it, and result is not called.
         if (Time.timeScale == 0)
         {
+            Lerps.RemoveAll(lerp => lerp.index == index);
             if (index == 0)
             {
                 RefreshCoinText(end);
@@ -599,14 +601,16 @@ public class CoinSystem : MonoBehaviour
 
 
     /// <summary>
-    /// With no argument (the -1 sentinel) this shows the stored balance, otherwise the given value.
-    /// It sets only the target width, which Update then eases toward. Example: 5 characters at
-    /// EechLetterSize 20 gives 100, raised to BoardMinSize if that is larger.
+    /// With no argument (the -1 sentinel) this shows the stored balance and drops a queued count on
+    /// this counter, otherwise the given value. It sets only the target width, which Update then
+    /// eases toward. Example: 5 characters at EechLetterSize 20 gives 100, raised to BoardMinSize if
+    /// that is larger.
     /// </summary>
     void RefreshCoinText(int coin = -1)
     {
         if (coin == -1)
         {
+            Lerps.RemoveAll(lerp => lerp.index == 0);
             CoinText.text = MathHelper.GetStringWithComma(Coin);
         }
         else
@@ -629,6 +633,7 @@ public class CoinSystem : MonoBehaviour
     {
         if (gem == -1)
         {
+            Lerps.RemoveAll(lerp => lerp.index == 1);
             GemText.text = MathHelper.GetStringWithComma(Gem);
         }
         else

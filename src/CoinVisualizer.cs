@@ -2,8 +2,8 @@
  * Flies pooled coin icons from a start point to a target RectTransform. ShowCoin or ShowCoinFromUI
  * registers the caller's callback under an id and starts a coroutine that activates one free coin
  * per SpawnDelay. Each coin then moves on its own in Update and reports its id on arrival, and the
- * first arrival runs and removes the callback. The callback dictionary is created in Start, so
- * calls must come after it.
+ * first arrival runs and removes the callback; if no coin flew, the spawning's end does. The
+ * callback dictionary is created in Start, so calls must come after it.
  */
 using System;
 using System.Collections;
@@ -72,7 +72,7 @@ public class CoinVisualizer : MonoBehaviour
 
     /// <summary>
     /// Same as ShowCoin, but the start is already in canvas space. Dictionary.Add throws if id is
-    /// still registered, so an id can be reused only after its first coin has arrived.
+    /// still registered, so an id can be reused only after its callback has run.
     /// </summary>
     public void ShowCoinFromUI(string id, Vector3 uiPos, RectTransform targetWorldPos, int count, Action onArrived = null)
     {
@@ -92,10 +92,12 @@ public class CoinVisualizer : MonoBehaviour
 
     /// <summary>
     /// Waits SpawnDelay in scaled time before each coin, so spawning stops while timeScale is zero.
-    /// When no coin is free, that slot is skipped, so fewer than count may fly.
+    /// When no coin is free, that slot is skipped, so fewer than count may fly. When none flew (a
+    /// count of zero, or no coin ever free), the callback runs once the spawning ends.
     /// </summary>
     IEnumerator _showCoin(string id, Vector3 startWorldPos, RectTransform targetWorldPos, int count)
     {
+        bool flew = false;
         for (int i = 0; i < count; i++)
         {
             yield return new WaitForSeconds(SpawnDelay);
@@ -103,8 +105,11 @@ public class CoinVisualizer : MonoBehaviour
             if (c != null)
             {
                 c.Active(id, startWorldPos, targetWorldPos, CurveDepth, MoveDuration, OnArrivedItem);
+                flew = true;
             }
         }
+        if (!flew)
+            OnArrivedItem(id);
     }
 
     /// <summary>
@@ -259,8 +264,8 @@ public class CoinVisualizer_Coin : MonoBehaviour
             angle += 360;
         }
 
-        me.x = Mathf.Cos(angle);
-        me.y = Mathf.Sin(angle);
+        me.x = Mathf.Cos(angle * Mathf.Deg2Rad);
+        me.y = Mathf.Sin(angle * Mathf.Deg2Rad);
         return me;
     }
 

@@ -43,26 +43,27 @@ public class EasyList : MonoBehaviour
     }
 
     /// <summary>
-    /// Save writes every team, so the additional teams get persisted too and appear twice after the
-    /// next Load.
+    /// Save writes the player's teams only; the additional teams, which Load appends after them, are
+    /// left out so they are not stored and appended again.
     /// </summary>
     void Save()
     {
         // Count is written before the names; entries beyond the new count are left in storage but
         // never read.
-        Count = Teams.Count;
-        for (int i = 0; i < Teams.Count; i++)
+        Count = Teams.Count - AdditionalTeams.Count;
+        for (int i = 0; i < Count; i++)
         {
             SetName(i, Teams[i]);
         }
     }
 
     /// <summary>
-    /// Duplicates are not checked, so the same id can be added more than once.
+    /// Duplicates are not checked, so the same id can be added more than once. The team goes before
+    /// the additional teams, with the player's saved ones.
     /// </summary>
     public void AddTeam(string teamId)
     {
-        Teams.Add(teamId);
+        Teams.Insert(Teams.Count - AdditionalTeams.Count, teamId);
         Save();
         OnAddTeam?.Invoke();
     }

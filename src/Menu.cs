@@ -93,7 +93,7 @@ public class Menu : SceneController
         }
         else
         {
-            // The handler unsubscribes itself once it has run.
+            // The handler unsubscribes itself once it has run, or OnDestroy does if it never ran.
             PromoteSystem.Instance.OnReady += Instance_OnReady;
         }
 
@@ -206,6 +206,7 @@ public class Menu : SceneController
 
         _refrence = null;
         PromoteSystem.Instance.OnRewardCoin -= Instance_OnRewardCoin;
+        PromoteSystem.Instance.OnReady -= Instance_OnReady;
     }
 
     public void OnStoreClick()

@@ -226,14 +226,14 @@ public class ServerSystem : MonoBehaviour
 
     private void OnGetTitleData(GetTitleDataResult obj)
     {
-        Debug.Log("Get key: " + obj.Data["DiscountPrice"]);
+        Debug.Log("Get key: " + obj.Data.GetValueOrDefault("DiscountPrice"));
 
         string value = "";
         // If the key is absent, the value stays 1 and no event is raised. The error path differs:
         // it raises OnDiscountPrice with 1.
         if (obj.Data.TryGetValue("DiscountPrice", out value))
         {
-            discountPrice = float.Parse(value);
+            discountPrice = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 
             if (OnDiscountPrice!=null)
                 OnDiscountPrice(discountPrice);

@@ -47,7 +47,7 @@ public class TestCoin : MonoBehaviour
     }
     /// <summary>
     /// Takes the direction's angle in degrees, subtracts 90 and wraps the result into 0 to 360. It
-    /// then returns the cosine and sine of that number as x and y.
+    /// then returns the cosine and sine of that angle as x and y.
     /// </summary>
     private Vector3 GetAmoodDirection(Vector3 start, Vector3 target)
     {
@@ -66,8 +66,8 @@ public class TestCoin : MonoBehaviour
             angle += 360;
         }
 
-        me.x = Mathf.Cos(angle);
-        me.y = Mathf.Sin(angle);
+        me.x = Mathf.Cos(angle * Mathf.Deg2Rad);
+        me.y = Mathf.Sin(angle * Mathf.Deg2Rad);
         return me;
     }
 

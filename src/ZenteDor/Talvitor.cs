@@ -161,7 +161,8 @@ namespace ZenteDor
                     var close = fileText.ReadLine();
                     if (close == null)
                     {
-                        games.Add(g);
+                        if (!IsAppInstalled(g.id) && g.id != bundleID)
+                            games.Add(g);
                         break;
                     }
                     if (!close.StartsWith("*"))
@@ -209,6 +210,7 @@ namespace ZenteDor
                 if (string.IsNullOrEmpty(www.error))
                 {
                     banner.image = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.0f, 0.0f));
+                    isBannerReady = true;
                     Debug.Log("Poster of game " + banner.bannerTitle + " fetched from local disk");
                 }
                 else

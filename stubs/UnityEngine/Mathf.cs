@@ -6,6 +6,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Rad2Deg = (float)(180 / Math.PI);
+        public const float Deg2Rad = (float)(Math.PI / 180);
 
         public static float Abs(float f) => Math.Abs(f);
         public static float Min(float a, float b) => a < b ? a : b;

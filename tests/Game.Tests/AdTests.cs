@@ -221,6 +221,9 @@ public class AdTests : TestWorld, IDisposable
         Assert.False(ads.IsAdAvailable);
         Assert.Equal(new[] { AdShowResult.Failed }, Show(ads));
         Assert.False(ads.IsAdOnRunning);
+        var direct = new List<AdShowResult>();
+        helper.ShowAd((r, s) => direct.Add(r));
+        Assert.Equal(new[] { AdShowResult.Failed }, direct);
         Assert.False(menu.HamsanButtonObj.activeSelf);
         Assert.Contains(Host.Log, l => l.Contains("HamsanAd_OnError"));
 

@@ -179,6 +179,26 @@ public class EconomyTests : TestWorld, IDisposable
     }
 
     [Fact]
+    public void AQueuedCountGivesWayToTheBalanceShownWhilePausedOrHidden()
+    {
+        World();
+        Host.Frame();
+        Coins.SetState(CoinSystem.VisibilityState.IsShowen);
+        Coins.AddCoin(500);
+        Coins.AddGem(100);
+        Host.Run(0.2f);
+        Time.timeScale = 0;
+        Coins.AddGem(50);
+        Host.Run(0.2f);
+        Assert.Equal("150", Coins.GemText.text);
+        Time.timeScale = 1;
+        Coins.SetState(CoinSystem.VisibilityState.IsHidden);
+        Coins.AddCoin(100);
+        Host.Run(2);
+        Assert.Equal("1,600", Coins.CoinText.text);
+    }
+
+    [Fact]
     public void AShortfallIsRefusedAndOpensTheMatchingShopTab()
     {
         World();
@@ -625,6 +645,16 @@ public class EconomyTests : TestWorld, IDisposable
         Assert.True(vis.Coins.All(c => !c.MyGameObject.activeSelf && c.MyRectTransform.position.Equals(target.position)));
         vis.ShowCoinFromUI("reward", Vector3.zero, target, 1);
         Host.Run(1);
+        Assert.Empty(vis._showCoinDic);
+
+        // no coin flies: none asked, or none free for any spawn
+        vis.ShowCoinFromUI("none", Vector3.zero, target, 0, () => arrived++);
+        vis.ShowCoinFromUI("none", Vector3.zero, target, 0, () => arrived++);
+        vis.ShowCoin("two", Vector3.zero, target, 2);
+        Host.Run(0.15f);
+        vis.ShowCoin("busy", Vector3.zero, target, 1, () => arrived++);
+        Host.Run(1);
+        Assert.Equal(4, arrived);
         Assert.Empty(vis._showCoinDic);
     }
 }

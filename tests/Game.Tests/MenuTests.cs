@@ -300,6 +300,7 @@ public class MenuTests : TestWorld
         readonly HttpListener listener = new HttpListener();
         public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
         public readonly List<string> Hits = new List<string>();
+        public readonly System.Threading.ManualResetEventSlim Gate = new System.Threading.ManualResetEventSlim(true);
         public readonly string Url;
 
         public Web()
@@ -320,6 +321,7 @@ public class MenuTests : TestWorld
                 while (true)
                 {
                     var c = await listener.GetContextAsync();
+                    Gate.Wait();
                     string path = c.Request.Url.AbsolutePath.TrimStart('/');
                     lock (Hits) Hits.Add(path);
                     if (Files.TryGetValue(path, out var body)) c.Response.OutputStream.Write(body);
@@ -458,6 +460,23 @@ public class MenuTests : TestWorld
         bridge.OnCloseClick();
         PromoteSystem.Instance.ShowBanner();
         Assert.False(bridge.MyGameObject.activeSelf);
+    }
+
+    [Fact]
+    public void MenuLeftBeforeThePromotionIsReadyLeavesItsBannerToTheNextMenu()
+    {
+        using var web = Promo("com.taxi3", 0, 0, 0);
+        promoUrl = web.Url + "promo.txt";
+        web.Gate.Reset();
+        StartMenu();
+        menu.OnPlayClick();
+        Assert.True(Loaded("Story_City"));
+        web.Gate.Set();
+        PromoteReady();
+        Assert.False(Bridge().MyGameObject.activeSelf);
+        Scenes.Load(SceneEnum.Menu);
+        Assert.True(Loaded("Menu"));
+        Assert.True(glimButton.activeSelf && Bridge().MyGameObject.activeSelf);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GameAnalyticsSDK;
 using PlayFab;
 using PlayFab.Json;
@@ -115,6 +116,8 @@ public class ServerTests : TestWorld
         data["Nowruz"] = "1"; data["DerbyGift"] = "0"; data["WantedPoster"] = "12"; data["WantedShow"] = "3";
         PlayFabServer.CloudScript["getUTC"] = () => new JsonObject { ["messageValue"] = 1700000000000 };
         PlayerPrefs.SetString("playfabTitleID", "T");
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("fa-IR"); // a phone whose decimal mark is not '.'
         var server = Server();
         float discount = 0;
         int giftEvents = 0;
@@ -124,6 +127,7 @@ public class ServerTests : TestWorld
         Assert.True(Host.RunUntil(() => server.GiftUpdated && Host.Log.Exists(l => l.StartsWith("Time: ")), 30));
         Assert.Equal(0.75f, discount);
         Assert.Equal(0.75f, server.GetDiscount);
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(new[] { "Nowruz", "WantedPoster0", "WantedShow2" }, server.Gifts);
         Assert.Equal(1, giftEvents);
 

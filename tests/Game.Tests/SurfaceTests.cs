@@ -53,9 +53,10 @@ public class SurfaceTests : TestWorld
 
         Object.Destroy(list.gameObject);
         Host.Frame();
-        var next = Make<EasyList>("EasyList", l => l.AdditionalTeams = new List<string>());
+        var next = Make<EasyList>("EasyList", l => l.AdditionalTeams = new List<string> { "Esteghlal" });
         Host.Frame();
-        Assert.True(next.IsEasy("Sepahan") && next.IsEasy("Esteghlal"));
+        next.AddTeam("Foolad");
+        Assert.Equal(new[] { "Sepahan", "Foolad", "Esteghlal" }, next.Teams);
         Assert.Same(next, EasyList.Instance);
     }
 
@@ -327,6 +328,16 @@ public class SurfaceTests : TestWorld
         Assert.Equal(73, table.Count);
         Assert.Equal("6", table[0]);
         Assert.Equal("121", table[72]);
+    }
+
+    [Fact]
+    public void CoinTestBowsItsCurveSidewaysOffTheLine()
+    {
+        var test = Make<TestCoin>("TestCoin", t => { t.StartPos = Ui("Start"); t.EndPos = Ui("End"); t.Point = Ui("Point"); t.Width = 10; t.Flow = 0.25f; });
+        test.EndPos.position = new Vector3(100, 0, 0);
+        test.SendMessage("OnValidate");
+        Assert.InRange(test.Point.position.x, 24.99f, 25.01f);
+        Assert.InRange(test.Point.position.y, -1.876f, -1.874f);
     }
 
     static void Press(KeyCode key)
