@@ -101,7 +101,7 @@ public class CoinSystem : MonoBehaviour
         // 9999999. Example: Coin 1000 has a digit sum of 1, so 0 is stored.
         if (VibrationValue == -1 && Coin < 9999999)
         {
-            VibrationValue = AddComma(Coin) - 1;
+            VibrationValue = DigitSum(Coin) - 1;
         }
     }
 
@@ -268,16 +268,16 @@ public class CoinSystem : MonoBehaviour
     /// Returns the sum of the decimal digits, e.g. 1234 gives 10 and 0 gives 0; for a negative
     /// number the remainders, and so the sum, are negative.
     /// </summary>
-    public int AddComma(int number)
+    public int DigitSum(int number)
     {
         int val = number;
-        int comma = 0;
+        int sum = 0;
         while (val != 0)
         {
-            comma += val % 10;
+            sum += val % 10;
             val /= 10;
         }
-        return comma;
+        return sum;
     }
 
     public void AddCoin(int value, bool mute = false)
@@ -287,7 +287,7 @@ public class CoinSystem : MonoBehaviour
         int lerpStart = Coin;
         Coin += value;
         // Stores the new coin digit sum minus one, as Start does.
-        VibrationValue = AddComma(Coin) - 1;
+        VibrationValue = DigitSum(Coin) - 1;
 
         // Reports every grant to EventCollector as a reward, whether or not the panel is shown.
         EventCollector.Instance.AddCurrency(CurrencyDB.CurrencyType.Coin, EventCollector.ResourceItem.Reward, value, "none");
@@ -368,7 +368,7 @@ public class CoinSystem : MonoBehaviour
         {
             int lerpStart = Coin;
             Coin = Coin - value;
-            VibrationValue = AddComma(Coin) - 1;
+            VibrationValue = DigitSum(Coin) - 1;
 
             if (CurrentState == VisibilityState.IsShowen)
             {

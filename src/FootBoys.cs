@@ -108,7 +108,7 @@ public class FootBoys : MonoBehaviour
         {
             con = ConPacks[OfflineWorker.Instance.WorkerIndex].NormalPay[UnityEngine.Random.Range(0, ConPacks[OfflineWorker.Instance.WorkerIndex].NormalPay.Length)];
         }
-        Conversation.ConversationSystem.Instance.PlayConversation(con, ko);
+        Conversation.ConversationSystem.Instance.PlayConversation(con, showIncome);
     }
 
     int ratio = 1;
@@ -153,7 +153,7 @@ public class FootBoys : MonoBehaviour
     /// The ad offer appears only when the ad pacing allows it and an ad is loaded; otherwise the
     /// base amount is just reported.
     /// </summary>
-    void ko(bool r)
+    void showIncome(bool r)
     {
         if (AdTiming.Instance.CanPlay() && InterestialAdManager.Instance.IsAdAvailable)
         {
@@ -196,7 +196,7 @@ public class FootBoys : MonoBehaviour
             });
         }
     }
-    void kp(bool ree)
+    void onDoubleAnswer(bool ree)
     {
         if (ree)
         {
@@ -224,7 +224,7 @@ public class FootBoys : MonoBehaviour
             pay();
         }
     }
-    void kr()
+    void onIncomeMessageClosed()
     {
         pay();
     }

@@ -152,11 +152,11 @@ public class ServerSystem : MonoBehaviour
 
     public void GetRemoteConfig()
     {
-        string tttID = GameAnalyticsSDK.GameAnalytics.GetRemoteConfigsValueAsString("CServer");
+        string remoteTitleID = GameAnalyticsSDK.GameAnalytics.GetRemoteConfigsValueAsString("CServer");
         // An empty CServer value falls back to the inspector's BackUpTitleID, and the choice is
         // then saved for later launches.
-        if (!string.IsNullOrEmpty(tttID))
-            playfabTitleID = tttID;
+        if (!string.IsNullOrEmpty(remoteTitleID))
+            playfabTitleID = remoteTitleID;
         else
         {
             playfabTitleID = BackUpTitleID;

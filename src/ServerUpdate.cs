@@ -16,10 +16,9 @@ public class ServerUpdate
 
     public static void CheckUpdates(Action<bool, bool> result)
     {
-        string ttt = "";
-        ttt = GameAnalyticsSDK.GameAnalytics.GetRemoteConfigsValueAsString("ForceUV");
-        if (!string.IsNullOrEmpty(ttt))
-            LastForce = ttt;
+        string forceVersion = GameAnalyticsSDK.GameAnalytics.GetRemoteConfigsValueAsString("ForceUV");
+        if (!string.IsNullOrEmpty(forceVersion))
+            LastForce = forceVersion;
 
         string AvailabelV = GameAnalyticsSDK.GameAnalytics.GetRemoteConfigsValueAsString("AvailableUV");
         

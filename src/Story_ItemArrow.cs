@@ -34,10 +34,10 @@ public class Story_ItemArrow : MonoBehaviour
     private Color NormalColor;
     [SerializeField]
     private Color GamePlayColor;
-    public void Active(Transform tt, bool isGamePlay)
+    public void Active(Transform target, bool isGamePlay)
     {
         _gameObject.SetActive(true);
-        _target = tt;
+        _target = target;
         if (isGamePlay)
             for (int i = 0; i < _images.Length; i++)
             {

@@ -56,16 +56,16 @@ public class Story_Passers : MonoBehaviour
         int cur = currentPasser;
         currentPasser = Random.Range(0, Passers.Length);
 
-        int tt = 0;
+        int tries = 0;
 
         // With a single passer every pick equals the previous one, so the 50-try cap ends the loop
         // and the same passer walks again.
         while (cur == currentPasser)
         {
             currentPasser = Random.Range(0, Passers.Length);
-            tt ++;
+            tries ++;
 
-            if (tt > 50)
+            if (tries > 50)
             {
                 break;
             }
@@ -83,20 +83,20 @@ public class Story_Passers : MonoBehaviour
             }
         }
 
-        float rotOne;
-        float rotTwo;
+        float start;
+        float end;
 
         if (Random.value > .5f)
         {
-            rotOne = Right;
-            rotTwo = Left;
+            start = Right;
+            end = Left;
         }
         else
         {
-            rotOne = Left;
-            rotTwo = Right;
+            start = Left;
+            end = Right;
         }
-        _lerp(rotOne, rotTwo, Passers[currentPasser]._walkSpeed);
+        _lerp(start, end, Passers[currentPasser]._walkSpeed);
     }
 
     void _lerp(float start, float end, float speed)

@@ -60,14 +60,14 @@ namespace GameEvents {
 			string name = "";
 			for (var i = 0; i < Events.Length; i++) {
 				name = Events[i].Name.Trim().ToLower();
-				bool i_ = false;
+				bool runs = false;
 				if (update) {
-					i_ = Events[i].EvenInUpdate;
+					runs = Events[i].EvenInUpdate;
 				}
 				else {
-					i_ = true;
+					runs = true;
 				}
-				if (i_ && name == eventName) {
+				if (runs && name == eventName) {
 					DoThisEvent(Events[i]);
 				}
 			}
