@@ -56,14 +56,12 @@ public class EventCollector : MonoBehaviour
     #region Advertise
     public void RequestForWatchAd(string companyName, string place, bool WithReward)
     {
-        int Action = 5;//0 is request but same event name and comapny name
-
         GAAdType adType = GAAdType.Undefined;
 
         // The reward flag alone picks the ad type: true is rewarded video, false is interstitial.
         adType = (WithReward) ? GAAdType.RewardedVideo : GAAdType.Interstitial;
 
-        GameAnalytics.NewAdEvent((GAAdAction)Action, adType, companyName, place);
+        GameAnalytics.NewAdEvent(GAAdAction.Request, adType, companyName, place);
     }
 
     public void WatchedAd(string companyName, string place, bool WithReward, AdShowResult resul)

@@ -173,13 +173,13 @@ public class OfflineWorker : MonoBehaviour
 
     public int GetNowTime_InHour()
     {
-        // Ticks are 100 ns units, so dividing by 10^7 gives seconds.
-        return (int)(System.DateTime.Now.Ticks / 10000000 / 60 / 60);
+        // Ticks are 100 ns units, so dividing by TicksPerSecond gives seconds.
+        return (int)(System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond / 60 / 60);
     }
 
     public int GetNowTime_InMinutes()
     {
-        return (int)(System.DateTime.Now.Ticks / 10000000 / 60);
+        return (int)(System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond / 60);
     }
 
 

@@ -47,7 +47,7 @@ public class PickManager : MonoBehaviour
                     {
                         // During the tutorial only the item type the step asks for advances it; a
                         // wrong type returns before the button or arrow are shown.
-                        if ((int)currentCleanTutType != (int)cl.GetCleanType())
+                        if (currentCleanTutType != cl.GetCleanType())
                         {
                             return;
                         }
@@ -59,7 +59,7 @@ public class PickManager : MonoBehaviour
                         RepairItem rp = currentPickable as RepairItem;
                         if(rp != null)
                         {
-                            if ((int)currentRepairTutType != (int)rp.GetRepairType())
+                            if (currentRepairTutType != rp.GetRepairType())
                             {
                                 return;
                             }

@@ -24,7 +24,7 @@ public class Story_ShopPage : MonoBehaviour
 
         // "$" in the title marks a line break.
         _textTitle.text = t.Replace("$", System.Environment.NewLine);
-        _textPrice.text = StaticValues.Price.Replace("*", MathHelper.GetStringWithComma(price).ToString());
+        _textPrice.text = StaticValues.Price.Replace("*", MathHelper.GetStringWithComma(price));
         _gameObject.SetActive(true);
     }
 
