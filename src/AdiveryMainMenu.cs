@@ -52,10 +52,9 @@ public class AdiveryMainMenu : MonoBehaviour
     {
         Debug.Log("Adivery native Loaded");
         HamsanButtonObj.SetActive(true);
-        var temp3 = HamsanAd.GetHeadline();
-        tempText = temp3;
+        tempText = HamsanAd.GetHeadline();
 
-        HamsanButtonText.text = PersianLang.Instance.GetText(temp3);
+        HamsanButtonText.text = PersianLang.Instance.GetText(tempText);
 
         Texture2D icon = HamsanAd.GetIconTexture2D();
         // Sprite spans the whole icon texture, pivot centred, 100 pixels per unit.

@@ -61,7 +61,7 @@ public class CoinVisualizer : MonoBehaviour
         Vector2 movePos;
 
         //Convert the screenpoint to ui rectangle local point
-        bool ans = RectTransformUtility.ScreenPointToLocalPointInRectangle(parentCanvas.transform as RectTransform, screenPos, parentCanvas.worldCamera, out movePos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(parentCanvas.transform as RectTransform, screenPos, parentCanvas.worldCamera, out movePos);
         //Convert the local point to world point
         return parentCanvas.transform.TransformPoint(movePos);
     }
@@ -254,7 +254,6 @@ public class CoinVisualizer_Coin : MonoBehaviour
 
 
         Vector3 f = target - start;
-        Vector3 b = Vector3.zero;
         float angle = Mathf.Atan2(f.y, f.x) * Mathf.Rad2Deg;
 
         angle -= 90;

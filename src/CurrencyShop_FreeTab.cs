@@ -308,8 +308,7 @@ public class CurrencyShop_FreeTab : MonoBehaviour
                     // too short and no coins were given.
                     checkingFocus = false;
                     DateTime now = DateTime.Now;
-                    DateTime startTime2 = startTime;
-                    TimeSpan elapsed = now - startTime2;
+                    TimeSpan elapsed = now - startTime;
                     if (elapsed.TotalSeconds > SecondToConfirm)
                     {
                         focusIsCorrect();

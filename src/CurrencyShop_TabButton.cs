@@ -24,7 +24,7 @@ public class CurrencyShop_TabButton : MonoBehaviour
             MyImage.color = SelectedColor;
             // The selected tab tilts a random 5 to 11 degrees to either side each time it is
             // chosen.
-            TargetAngle = (Random.Range(5f, 11f));
+            TargetAngle = Random.Range(5f, 11f);
 
             if (Random.value < 0.5f)
             {
@@ -38,7 +38,7 @@ public class CurrencyShop_TabButton : MonoBehaviour
         else
         {
             MyImage.color = NormalColor;
-            TargetAngle = (0);
+            TargetAngle = 0;
             TargetScale = 1f;
         }
     }

@@ -114,12 +114,11 @@ public class LanguageHandler : MonoBehaviour
     {
 
 
-        var t = textID;
         return new TranslatedText()
         {
             IsAlignRight = CurrentLanguage == Language.Persian,
             RTLRequired = CurrentLanguage == Language.Persian,
-            Text = t
+            Text = textID
         };
     }
 

@@ -42,13 +42,12 @@ public class Story_CharacterMove : MonoBehaviour
     {
         goLeft = false;
         goRight = false;
-        Vector3 tempPos = pos;
         // RefreshEnv clamps the old position, but the position is overwritten right after, so only
         // the fresh limits matter here.
         RefreshEnv();
-        MyDriver.MyTransform.position = tempPos;
+        MyDriver.MyTransform.position = pos;
 
-        MyDriver.Spawn(tempPos);
+        MyDriver.Spawn(pos);
         for (int i = 0; i < MyDriver.Avatars.Length; i++)
         {
             MyDriver.Avatars[i].Animator.SetFloat("WalkSpeed", MyDriver.StepValue);

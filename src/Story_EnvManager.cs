@@ -22,9 +22,7 @@ public class Story_EnvManager : MonoBehaviour
     public Story_Env GetEnv()
     {
         // Returns the limits of the area currently selected, indexed by CurrentEnv.
-        var env = Envs[CurrentEnv].Limit;
-
-        return env;
+        return Envs[CurrentEnv].Limit;
     }
     public int LastEnv = -1;
     public void RefreshBlocks()

@@ -70,14 +70,14 @@ public class Story_ItemArrow : MonoBehaviour
             // units in from the left; its y is kept.
             if (Story_GamePlay.Instance.MyCharacter.MyDriver.MyTransform.position.x < _target.transform.position.x)
             {
-                _myRect.anchorMin = (new Vector2(1, 0.5f));
+                _myRect.anchorMin = new Vector2(1, 0.5f);
                 _myRect.anchorMax = _myRect.anchorMin;
                 _myRect.anchoredPosition = new Vector2(-56, _myRect.anchoredPosition.y);
 
             }
             else
             {
-                _myRect.anchorMin = (new Vector2(0, 0.5f));
+                _myRect.anchorMin = new Vector2(0, 0.5f);
                 _myRect.anchorMax = _myRect.anchorMin;
                 _myRect.anchoredPosition = new Vector2(56, _myRect.anchoredPosition.y);
             }

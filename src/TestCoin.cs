@@ -56,7 +56,6 @@ public class TestCoin : MonoBehaviour
 
 
         Vector3 f = target - start;
-        Vector3 b = Vector3.zero;
         float angle = Mathf.Atan2(f.y, f.x) * Mathf.Rad2Deg;
 
         angle -= 90;
