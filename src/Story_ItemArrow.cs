@@ -34,10 +34,10 @@ public class Story_ItemArrow : MonoBehaviour
     private Color NormalColor;
     [SerializeField]
     private Color GamePlayColor;
-    public void Active(Transform tt, bool isGamePlay)
+    public void Active(Transform target, bool isGamePlay)
     {
         _gameObject.SetActive(true);
-        _target = tt;
+        _target = target;
         if (isGamePlay)
             for (int i = 0; i < _images.Length; i++)
             {
@@ -70,14 +70,14 @@ public class Story_ItemArrow : MonoBehaviour
             // units in from the left; its y is kept.
             if (Story_GamePlay.Instance.MyCharacter.MyDriver.MyTransform.position.x < _target.transform.position.x)
             {
-                _myRect.anchorMin = (new Vector2(1, 0.5f));
+                _myRect.anchorMin = new Vector2(1, 0.5f);
                 _myRect.anchorMax = _myRect.anchorMin;
                 _myRect.anchoredPosition = new Vector2(-56, _myRect.anchoredPosition.y);
 
             }
             else
             {
-                _myRect.anchorMin = (new Vector2(0, 0.5f));
+                _myRect.anchorMin = new Vector2(0, 0.5f);
                 _myRect.anchorMax = _myRect.anchorMin;
                 _myRect.anchoredPosition = new Vector2(56, _myRect.anchoredPosition.y);
             }
